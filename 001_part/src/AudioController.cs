@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public enum SoundsNames { WIN = 0, BUTTON, BIG_BUTTON, COUNT, GO, SELECT_CAR, START_GAME_LOSE, CLICK, GO_FAST, SELECT_PLAYER, SUPER_WIN, WINNER_APPLAUSE, WIN_LOSE, FIREWORK, POINTS_COUNT, POINTS_COUNT_RESULT, STAMP, DECLINE, FFWARD, RETURN, FFWARD_1000, DECLINE_1000 };
 public enum MusicsNames { MAIN_MENU=0, RACE, TITLE };
 
 
@@ -71,7 +70,7 @@ public class AudioController : MonoBehaviour {
         float volume = 1.0f;
 
         // Effects play at half volume during a realtime round.
-        if (scr_main.getState() == MODE_REALTIME_STATE.REALTIME_STATE_DO_ROUND)
+        if (scr_main.getState() == mk_derby_main.STATE_GAME)
         {
             volume = 0.5f;
         }

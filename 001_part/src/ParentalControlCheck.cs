@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum PARENTAL_CONTROL_GESTURE { SWIPE_UP = 0, SWIPE_DOWN, SWIPE_LEFT, SWIPE_RIGHT, GESTURE_FAILED }
-public enum PARENTAL_CONTROL_ACTION {LOGIN=0, TERMS_CONDITIONS}
 
 /// <summary>
 /// Shows a random swipe prompt and runs the chosen action only if the player swipes that way.
@@ -154,7 +152,7 @@ public class ParentalControlCheck : MonoBehaviour {
         gui.enabled = false;
 
         switch (action_to_take) {
-            case PARENTAL_CONTROL_ACTION.LOGIN:
+            case PARENTAL_CONTROL_ACTION.OPEN_LOGIN:
                 MKServices2015.OpenLogin();
                 break;
             case PARENTAL_CONTROL_ACTION.TERMS_CONDITIONS:

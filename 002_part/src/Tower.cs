@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityScript.Lang;
+using Array = UnityScript.Lang.Array;
 
 [Serializable]
 public class Tower : MonoBehaviour

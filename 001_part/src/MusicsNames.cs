@@ -1,8 +1,0 @@
-using UnityEngine;
-
-/// <summary>
-/// Values follow declaration order, so inserting an entry shifts every later value.
-/// </summary>
-public enum MusicsNames {
-	MAIN_MENU
-}
