@@ -30,31 +30,33 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            objects.Clear(); behaviours.Clear(); destroyQueue.Clear(); exceptions.Clear();
+            objects.Clear(); prefabs.Clear(); behaviours.Clear(); destroyQueue.Clear(); exceptions.Clear();
             loading = true; quit = false; frameCount = 0; fixedTime = 0;
             Time.time = 0; Time.deltaTime = 0; Time.timeScale = 1;
             Input.Clear(); Input.mousePosition = Vector3.zero;
-            Resources.registered.Clear(); Animator.all.Clear(); Shader.globals.Clear(); RenderTexture.temporaries.Clear();
+            Resources.registered.Clear(); Animator.all.Clear(); Shader.globals.Clear(); RenderTexture.temporaries.Clear(); Physics.touching.Clear();
         }
 
         public static void Print(string line) { output(line); }
 
         internal static void Register(GameObject go) { objects.Add(go); }
         internal static IEnumerable<GameObject> Objects() { for (int i = 0; i < objects.Count; i++) yield return objects[i]; }
+        static List<GameObject> prefabs = new List<GameObject>();
+        // The host's side: an object that leaves the scene to be a prefab (an asset to instantiate).
+        public static void Prefab(GameObject root)
+        {
+            prefabs.Add(root);
+            foreach (GameObject g in Tree(root)) { g.inScene = false; objects.Remove(g); }
+        }
         internal static IEnumerable<GameObject> Assets()
         {
-            foreach (Object o in Resources.registered.Values)
-                if (o is GameObject) foreach (GameObject g in Tree((GameObject)o)) yield return g;
+            foreach (GameObject p in prefabs) foreach (GameObject g in Tree(p)) yield return g;
         }
         internal static List<GameObject> Tree(GameObject root)
         {
             List<GameObject> list = new List<GameObject> { root };
             for (int i = 0; i < list.Count; i++) foreach (Transform t in list[i].transform.children) list.Add(t.gameObject);
             return list;
-        }
-        internal static void Unregister(GameObject root)
-        {
-            foreach (GameObject g in Tree(root)) { g.inScene = false; objects.Remove(g); }
         }
 
         internal static void Added(Component c)
@@ -406,7 +408,7 @@ namespace UnityEngine
         public static void Register(string path, Object asset)
         {
             registered[path] = asset;
-            if (asset is GameObject) EngineHost.Unregister((GameObject)asset);
+            if (asset is GameObject) EngineHost.Prefab((GameObject)asset);
         }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }

@@ -17,6 +17,8 @@ namespace UnityEngine
     public class WWW
     {
         static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        // The host's side: a base URL on this machine that takes the place of any other host.
+        public static string redirect;
         public string error;
         public byte[] bytes = new byte[0];
 
@@ -24,6 +26,8 @@ namespace UnityEngine
         // GET, or POST with data; error is null on success, else the status code and reason.
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
+            Uri uri = new Uri(url);
+            if (redirect != null && !uri.IsLoopback) url = redirect + uri.PathAndQuery;
             HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
             if (postData != null) request.Content = new ByteArrayContent(postData);
             if (headers != null)

@@ -52,6 +52,13 @@ namespace UnityEngine
             return null;
         }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectOfType(typeof(T)) as T; }
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject go in EngineHost.Objects())
+                if (go.activeInHierarchy) found.AddRange(go.GetComponents<T>());
+            return found.ToArray();
+        }
     }
 
     public sealed class GameObject : Object

@@ -73,7 +73,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        internal static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static List<Collider> Live()
         {
