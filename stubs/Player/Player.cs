@@ -21,6 +21,8 @@ public static class Player
         AndroidJavaObject.token = null;
         AndroidJavaObject.avatarId = null;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "derby-save");
+        Screen.width = 1024;
+        Screen.height = 720;
         UnityEngine.Random.InitState(1);
         for (int i = 0; i + 1 < args.Length; i += 2)
         {

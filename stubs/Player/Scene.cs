@@ -242,10 +242,11 @@ public static class Scene
         GameObject ws = Obj("webService", null);
         ws.AddComponent<webService>().text_log = Label("text_log", ws);
 
-        // The surprise prefabs (a few numbers, 14 among them, which the tutorial loads).
+        // The surprise prefabs, 14 among them (the tutorial loads it); a round collects up to 17 and
+        // the pool hands them out in turn, so there are more than that.
         GameObject sphere = Obj("sphere", null);
         EngineHost.Prefab(sphere);
-        for (int n = 1; n <= 16; n++)
+        for (int n = 1; n <= 24; n++)
         {
             GameObject s = Obj("surprise_" + n, null);
             define_surprise d = s.AddComponent<define_surprise>();

@@ -28,8 +28,10 @@ namespace UnityEngine
         public static Action<string> output = Console.WriteLine;
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+        // A new scene: the objects of the last one are gone (destroyed, as at a scene load).
         public static void Reset()
         {
+            foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); prefabs.Clear(); behaviours.Clear(); destroyQueue.Clear(); exceptions.Clear();
             loading = true; quit = false; frameCount = 0; fixedTime = 0;
             Time.time = 0; Time.deltaTime = 0; Time.timeScale = 1;

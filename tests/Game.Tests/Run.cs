@@ -20,6 +20,31 @@ public static class Run
         Player.Start(args.ToArray());
     }
 
+    // A save folder whose save says the tutorial is done.
+    public static string TutorialDone()
+    {
+        string dir = Directory.CreateTempSubdirectory().FullName;
+        Application.persistentDataPath = dir;
+        SaveGame save = new SaveGame();
+        save.save_game.do_tutorial = true;
+        save.Save();
+        return dir;
+    }
+
+    // From the start to a match in which the user plays the green tower.
+    public static void Match()
+    {
+        Start("--save", TutorialDone());
+        Do("send Canvas changeState go_pregame", "send Canvas deactivateTowers", "send Canvas view3DLogo", "down 50 50", "up 50 50",
+            "send Canvas startCountDown", "wait 3.5");
+    }
+
+    public static void Until(System.Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 50 && !condition(); i++) EngineHost.Frame();
+        Assert.True(condition());
+    }
+
     public static void Do(params string[] commands)
     {
         foreach (string c in commands) Player.Execute(c);
