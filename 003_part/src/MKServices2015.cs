@@ -151,6 +151,7 @@ public class MKServices2015 : MonoBehaviour {
 						_avatar_info=string.Empty;
 						_avatars_children=string.Empty;
 						_INVALID=false;
+						StartCoroutine(callWs(p_token));
 		}
 	}
 	/// <summary>

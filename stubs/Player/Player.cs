@@ -20,6 +20,7 @@ public static class Player
         EngineHost.Reset();
         AndroidJavaObject.token = null;
         AndroidJavaObject.avatarId = null;
+        WWW.redirect = null;
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "derby-save");
         Screen.width = 1024;
         Screen.height = 720;
@@ -50,12 +51,11 @@ public static class Player
     // The companion service's base URL takes the place of the one written in MKServices2015.
     static void Service(string url)
     {
-        string written = "https://" + MKServices2015.HOST;
-        MKServices2015.URL_USER_INFO = url + MKServices2015.URL_USER_INFO.Substring(written.Length);
-        MKServices2015.URL_USER_AVATARS = url + MKServices2015.URL_USER_AVATARS.Substring(written.Length);
-        MKServices2015.URL_USER_UPLOAD = url + MKServices2015.URL_USER_UPLOAD.Substring(written.Length);
-        MKServices2015.URL_USER_SHARE = url + MKServices2015.URL_USER_SHARE.Substring(written.Length);
-        MKServices2015.URL_USER_COMMENT = url + MKServices2015.URL_USER_COMMENT.Substring(written.Length);
+        MKServices2015.URL_USER_INFO = url + MKServices2015.URL_USER_INFO.Substring(MKServices2015.URL_USER_INFO.IndexOf("/ws-portlet"));
+        MKServices2015.URL_USER_AVATARS = url + MKServices2015.URL_USER_AVATARS.Substring(MKServices2015.URL_USER_AVATARS.IndexOf("/ws-portlet"));
+        MKServices2015.URL_USER_UPLOAD = url + MKServices2015.URL_USER_UPLOAD.Substring(MKServices2015.URL_USER_UPLOAD.IndexOf("/ws-portlet"));
+        MKServices2015.URL_USER_SHARE = url + MKServices2015.URL_USER_SHARE.Substring(MKServices2015.URL_USER_SHARE.IndexOf("/ws-portlet"));
+        MKServices2015.URL_USER_COMMENT = url + MKServices2015.URL_USER_COMMENT.Substring(MKServices2015.URL_USER_COMMENT.IndexOf("/ws-portlet"));
         WWW.redirect = url;
     }
 

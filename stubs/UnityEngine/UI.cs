@@ -8,10 +8,16 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
+    // Each change of the text is printed, as a reader of the screen would see it.
     public class Text : Graphic
     {
-        public string text = "";
+        string value = "";
         public Font font;
+        public string text
+        {
+            get { return value; }
+            set { if (this.value != value) EngineHost.Print("Text " + name + ": " + value); this.value = value; }
+        }
     }
 
     public class Image : Graphic
