@@ -26,13 +26,15 @@ namespace UnityEngine
         // Every exception a script threw (Unity logs them and goes on).
         public static List<Exception> exceptions = new List<Exception>();
         public static Action<string> output = Console.WriteLine;
+        // Messages from outside the engine (the device), delivered at the start of the next frame.
+        internal static List<Action> messages = new List<Action>();
         public static string resourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         // A new scene: the objects of the last one are gone (destroyed, as at a scene load).
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-            objects.Clear(); prefabs.Clear(); behaviours.Clear(); destroyQueue.Clear(); exceptions.Clear();
+            objects.Clear(); prefabs.Clear(); messages.Clear(); behaviours.Clear(); destroyQueue.Clear(); exceptions.Clear();
             loading = true; quit = false; frameCount = 0; fixedTime = 0;
             Time.time = 0; Time.deltaTime = 0; Time.timeScale = 1;
             Input.Clear(); Input.mousePosition = Vector3.zero;
@@ -297,6 +299,7 @@ namespace UnityEngine
         public static void Frame()
         {
             frameCount++;
+            foreach (Action message in messages.ToArray()) { messages.Remove(message); message(); }
             Time.deltaTime = frameStep * Time.timeScale;
             Time.time += Time.deltaTime;
             foreach (MonoBehaviour mb in behaviours.ToArray())

@@ -56,8 +56,9 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             EngineHost.Print("Android " + methodName + "(" + string.Join(", ", args) + ")");
+            // The device answers as UnitySendMessage does: on a later frame.
             if (methodName == "_ANDROIDAcountManagerGetToken")
-                GameObject.Find((string)args[0]).SendMessage((string)args[1], token ?? "NO_FOUND_TOKEN");
+                EngineHost.messages.Add(() => GameObject.Find((string)args[0]).SendMessage((string)args[1], token ?? "NO_FOUND_TOKEN"));
         }
         public T Call<T>(string methodName, params object[] args)
         {

@@ -85,6 +85,7 @@ public class OptionsTests
     public void TheSpotStaysShutWithACompanionAccount()
     {
         Run.Start("--token", "any", "--service", "http://127.0.0.1:9");
+        Run.Do("wait 0.1");
         Assert.NotEqual(MKStatus.isStandalone, Run.Find<MKServices2015>("MKServices").SERVICE_STATUS);
         Run.Do("send Canvas checkSpot", "send Canvas checkSpot", "send Canvas checkSpot");
         Assert.False(Run.Find<UI_Canvas>("Canvas").ui_spot.activeSelf);
