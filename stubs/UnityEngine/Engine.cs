@@ -294,7 +294,8 @@ namespace UnityEngine
 
         static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy; }
 
-        // One frame: Start, FixedUpdate and physics, Update, animator events, coroutines, the main
+        // One frame: the device's messages, Start, FixedUpdate and physics, OnMouseDown on the object
+        // under a press, Update, animator events, coroutines, the main
         // camera's OnRenderImage, then the objects destroyed during the frame.
         public static void Frame()
         {
@@ -311,6 +312,9 @@ namespace UnityEngine
                 foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.started && Live(mb)) Call(mb, "FixedUpdate");
                 Physics.Step();
             }
+            RaycastHit hit;
+            if (Input.GetMouseButtonDown(0) && Camera.main && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
+                foreach (MonoBehaviour mb in hit.collider.gameObject.GetComponents<MonoBehaviour>()) Call(mb, "OnMouseDown");
             foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.started && Live(mb)) Call(mb, "Update");
             Animator.Tick(Time.deltaTime);
             foreach (MonoBehaviour mb in behaviours.ToArray())
