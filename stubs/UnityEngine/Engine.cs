@@ -103,9 +103,8 @@ namespace UnityEngine
                     mb.coroutines.Clear();
                 }
             }
-            foreach (Transform t in t_children(go)) if (t.gameObject.activeSelf) ActiveChanged(t.gameObject, active);
+            foreach (Transform t in go.transform.children.ToArray()) if (t.gameObject.activeSelf) ActiveChanged(t.gameObject, active);
         }
-        static Transform[] t_children(GameObject go) { return go.transform.children.ToArray(); }
 
         internal static MethodInfo FindMethod(Type type, string name, int parameters)
         {
@@ -361,20 +360,19 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool[] down = new bool[3], up = new bool[3], held = new bool[3];
+        static bool[] down = new bool[3], up = new bool[3];
         static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         public static Vector3 mousePosition;
         public static bool GetMouseButtonDown(int button) { return down[button]; }
         public static bool GetMouseButtonUp(int button) { return up[button]; }
-        public static bool GetMouseButton(int button) { return held[button]; }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
         public static Touch[] touches { get { return new Touch[0]; } }
         public static int touchCount { get { return 0; } }
 
         // The host's side: what happens during the next frame.
-        public static void Press(Vector3 position) { mousePosition = position; down[0] = held[0] = true; }
-        public static void Release(Vector3 position) { mousePosition = position; up[0] = true; held[0] = false; }
+        public static void Press(Vector3 position) { mousePosition = position; down[0] = true; }
+        public static void Release(Vector3 position) { mousePosition = position; up[0] = true; }
         public static void KeyPress(KeyCode key) { keysDown.Add(key); }
         public static void KeyRelease(KeyCode key) { keysUp.Add(key); }
         internal static void Clear() { down = new bool[3]; up = new bool[3]; keysDown.Clear(); keysUp.Clear(); }

@@ -189,14 +189,12 @@ namespace UnityEngine
         public Quaternion rotation;
         public Vector3 scale;
         public static Matrix4x4 TRS(Vector3 p, Quaternion q, Vector3 s) { return new Matrix4x4 { position = p, rotation = q, scale = s }; }
-        public Vector3 MultiplyPoint(Vector3 v) { return position + rotation * Vector3.Scale(scale, v); }
     }
 
     public struct Color
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color magenta { get { return new Color(1, 0, 1, 1); } }

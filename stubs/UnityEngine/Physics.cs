@@ -62,7 +62,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider.transform; } }
     }
 
     public class Collision
