@@ -74,6 +74,7 @@ public class MatchTests
         Assert.True(Run.Printed("Animator Canvas: end_game"));
         Assert.Matches(@"GA event ROUND / \d*0 / ", Run.Output.Find(l => l.StartsWith("GA event ROUND")));
         Run.Until(() => Run.Main.getState() == mk_derby_main.STATE_GAME, 30);
+        Assert.True(Run.Main.getPercTime() >= 0.2f);
         foreach (string sound in new[] { "OBJECT_CHACED_1", "OBJECT_CHACED_5", "LIGHT", "WIN" }) Assert.True(Run.Printed("PlayOneShot " + sound));
         Assert.True(Run.Printed("Animator Main Camera: anim_camera = -1"));
 
