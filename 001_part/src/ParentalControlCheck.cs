@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-
 /// <summary>
 /// Shows a random swipe prompt and runs the chosen action only if the player swipes that way.
 /// </summary>
