@@ -92,8 +92,8 @@ public static class Player
         return !EngineHost.quit;
     }
 
-    // The object's path may hold spaces ("global/Main Camera"): the method is the last word, or
-    // the last but one when an argument follows a known method.
+    // The object's path may hold spaces ("global/Main Camera"): the longest leading words that
+    // name an active object are the path, the next word the method, the rest its argument.
     static void Send(string[] w)
     {
         for (int split = w.Length - 1; split >= 2; split--)
