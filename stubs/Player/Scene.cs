@@ -56,15 +56,8 @@ public static class Scene
         return a;
     }
 
-    static ParticleSystem Particle(GameObject g) { return g.AddComponent<ParticleSystem>(); }
-
-    static GameObject Effect(string name, bool onlyDeactivate)
-    {
-        GameObject g = new GameObject(name);
-        Particle(g);
-        g.AddComponent<CFX_AutoDestructShuriken>().OnlyDeactivate = onlyDeactivate;
-        return g;
-    }
+    // A system the scripts play themselves.
+    static void Particle(GameObject g) { g.AddComponent<ParticleSystem>().playOnAwake = false; }
 
     // Builds the scene, then ends its loading (Awake and OnEnable run).
     public static void Build()
@@ -191,7 +184,9 @@ public static class Scene
             spawner._particle_spawn[i] = Obj("particle_spawn_" + (i + 1), portal, spots[i, 0], 0.5f, spots[i, 1]);
             Particle(spawner._particle_spawn[i]);
         }
-        GameObject star = Effect("fx_star", false);
+        GameObject star = new GameObject("fx_star");
+        star.AddComponent<ParticleSystem>();
+        star.AddComponent<CFX_AutoDestructShuriken>();
         EngineHost.Prefab(star);
         spawner._fx_star = star;
         float[,] cannons = { { 0, 3 }, { 0, -3 }, { 3, 0 }, { -3, 0 } };
@@ -211,7 +206,8 @@ public static class Scene
         Look(Obj("panel", env, 0, 0, 8), "panel").gameObject.AddComponent<uv_panel_scroll>();
 
         // The towers in the four corners; each arm points at the centre and sweeps 30 degrees.
-        GameObject particle = Effect("fx_locator", true);
+        GameObject particle = new GameObject("fx_locator");
+        Particle(particle);
         EngineHost.Prefab(particle);
         float[,] corners = { { -6.5f, -4.5f, 135 }, { 6.5f, -4.5f, 45 }, { -6.5f, 4.5f, 225 }, { 6.5f, 4.5f, 315 } };
         string[] names = { "GREEN", "BLUE", "VIOLET", "ORANGE" };

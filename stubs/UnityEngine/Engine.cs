@@ -79,14 +79,21 @@ namespace UnityEngine
             if (mb.enabled && !mb.destroyed) Call(mb, "OnEnable");
         }
 
-        // Ends the scene's loading: Awake and OnEnable for every active script, in creation order.
+        // A component's object has become active: scripts wake, systems that play on awake start.
+        static void Activated(Component c)
+        {
+            if (c is MonoBehaviour) Wake((MonoBehaviour)c);
+            else if (c is ParticleSystem && ((ParticleSystem)c).playOnAwake) ((ParticleSystem)c).Play();
+        }
+
+        // Ends the scene's loading: Awake and OnEnable for every active script, in creation order,
+        // and play on awake.
         public static void Awaken()
         {
             loading = false;
             foreach (GameObject go in objects.ToArray())
                 if (go.activeInHierarchy)
-                    foreach (Component c in go.components.ToArray())
-                        if (c is MonoBehaviour) Wake((MonoBehaviour)c);
+                    foreach (Component c in go.components.ToArray()) Activated(c);
         }
 
         internal static void ActiveChanged(GameObject go, bool active)
@@ -95,7 +102,7 @@ namespace UnityEngine
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if ((object)mb == null || mb.destroyed) continue;
+                if ((object)mb == null || mb.destroyed) { if (active && !c.destroyed) Activated(c); continue; }
                 if (active) { if (!mb.awoken) Wake(mb); else if (mb.enabled) Call(mb, "OnEnable"); }
                 else if (mb.awoken)
                 {
@@ -172,7 +179,7 @@ namespace UnityEngine
             if (!loading && copy.activeInHierarchy)
                 foreach (GameObject g in Tree(copy))
                     if (g.activeInHierarchy)
-                        foreach (Component c in g.components.ToArray()) if (c is MonoBehaviour) Wake((MonoBehaviour)c);
+                        foreach (Component c in g.components.ToArray()) Activated(c);
             return original is GameObject ? copy : map[original];
         }
 

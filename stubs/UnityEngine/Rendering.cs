@@ -190,14 +190,21 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float duration = 1;
+        public bool playOnAwake = true;
         float playedAt = float.MinValue;
         bool emission = true;
-        public bool isPlaying { get { return Time.time - playedAt < duration; } }
+        public bool isPlaying { get { return gameObject.activeInHierarchy && Time.time - playedAt < duration; } }
         public bool enableEmission { get { return emission; } set { emission = value; } }
-        public void Play() { playedAt = Time.time; }
-        public void Play(bool withChildren) { Play(); }
+        public void Play() { if (gameObject.activeInHierarchy) playedAt = Time.time; }
+        public void Play(bool withChildren)
+        {
+            foreach (ParticleSystem p in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) p.Play();
+        }
         public void Stop() { playedAt = float.MinValue; }
-        public bool IsAlive(bool withChildren) { return isPlaying; }
+        public bool IsAlive(bool withChildren)
+        {
+            return withChildren ? Array.Exists(GetComponentsInChildren<ParticleSystem>(), p => p.isPlaying) : isPlaying;
+        }
     }
 
     // One row of the stand-in's controller table: a trigger (or an int/bool parameter's value)

@@ -163,24 +163,37 @@ public class EffectTests
     }
 
     [Fact]
+    public void AnEffectEndsWithItsLastChildSystemAndACollectPlaysTheLocatorEffect()
+    {
+        Run.Start();
+        Tower collector = null;
+        Run.Until(() => (collector = System.Array.Find(System.Array.ConvertAll(Scene.TowerNames, Run.Tower),
+            t => t.transform.Find("tower/pedana_1").GetComponent<Renderer>().material.color == Color.white)) != null, 30);
+        ParticleSystem star = collector.transform.Find("tower/locator_1").GetChild(0).GetComponent<ParticleSystem>();
+        Assert.True(star.gameObject.activeInHierarchy);
+        Assert.True(star.isPlaying);
+
+        foreach (bool onlyDeactivate in new[] { false, true })
+        {
+            GameObject effect = new GameObject("effect");
+            effect.SetActive(false);
+            effect.AddComponent<ParticleSystem>();
+            effect.AddComponent<CFX_AutoDestructShuriken>().OnlyDeactivate = onlyDeactivate;
+            GameObject child = new GameObject("child");
+            child.AddComponent<ParticleSystem>().duration = 2;
+            child.transform.parent = effect.transform;
+            effect.SetActive(true);
+            Run.Do("wait 1.6");
+            Assert.True(effect && effect.activeSelf);
+            Run.Do("wait 1");
+            Assert.False(onlyDeactivate ? effect.activeSelf : effect);
+        }
+    }
+
+    [Fact]
     public void TheEffectHelpersEndTheirObjectsAndMoveTheirTransforms()
     {
         Run.Start();
-        Transform locator = GameObject.Find("tower_green/tower/locator_1").transform;
-        Assert.True(locator.GetChild(0).gameObject.activeSelf);
-        Run.Do("wait 1.5");
-        Assert.False(locator.GetChild(0).gameObject.activeSelf);
-        Assert.NotNull(locator.GetChild(0).gameObject);
-
-        GameObject shuriken = new GameObject("shuriken");
-        shuriken.AddComponent<ParticleSystem>();
-        shuriken.AddComponent<CFX_AutoDestructShuriken>();
-        shuriken.GetComponent<ParticleSystem>().Play();
-        Run.Do("wait 0.6");
-        Assert.True(shuriken);
-        Run.Do("wait 1");
-        Assert.False(shuriken);
-
         GameObject empty = new GameObject("empty");
         empty.AddComponent<CFX_AutodestructWhenNoChildren>();
         GameObject parent = new GameObject("parent");
