@@ -69,9 +69,9 @@ public class SaveGame : MonoBehaviour {
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDerbyBinder();
-            FileStream file = File.Open(path, FileMode.Open);
-            save_game = (SaveDerby)bf.Deserialize(file);
-            file.Close();
+            // A file that does not deserialize still gets closed before the exception goes on.
+            using (FileStream file = File.Open(path, FileMode.Open))
+                save_game = (SaveDerby)bf.Deserialize(file);
         }
     }
 }

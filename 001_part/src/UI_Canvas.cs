@@ -517,9 +517,10 @@ public class UI_Canvas : MonoBehaviour {
     public void checkSpot()
     {
         // seq_spots gives the gaps between spots; the last entry repeats. E.g. {3,5}: spots at
-        // matches 3, 8, 13, 18. The counter is incremented before the check, so an empty seq_spots
-        // throws here.
+        // matches 3, 8, 13, 18. The counter is incremented and saved before the check, so an empty
+        // seq_spots throws here.
         sg.save_game.num_match_spot++;
+        sg.Save();
         int num = sg.save_game.num_match_spot;
         int idx = 0;
         while( num > 0 )
@@ -610,10 +611,9 @@ public class UI_Canvas : MonoBehaviour {
     }
 
     /// <summary>
-    /// Lower-case onDestroy is not a Unity message, so Unity never calls it and this handler is not
-    /// removed automatically.
+    /// Removes the handler from the language manager, which outlives the canvas.
     /// </summary>
-    void onDestroy()
+    void OnDestroy()
     {
         if (SmartLocalization.LanguageManager.HasInstance)
         {

@@ -114,7 +114,7 @@ public class XUP_FieldAnim : MonoBehaviour
 				_material.SetColor(_id,C);
 				break;
 		case FieldType.AsVector4:
-				r = _material.GetVector(_id);
+				_material.SetVector(_id,r);
 				break;
 		}
 	}

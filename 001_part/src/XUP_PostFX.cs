@@ -301,6 +301,7 @@ public class XUP_PostFX : MonoBehaviour
     public static Material _tapMatOverlay;
     public static RenderTexture DOF_Frame;
     public static RenderTexture First_Sampling_Frame;
+    static int enabledCount;
     
 
     /// <summary>
@@ -374,14 +375,19 @@ public class XUP_PostFX : MonoBehaviour
 
     public void OnEnable()
     {
-        // OnDisable destroys the materials, and the next access recreates them without keywords.
-        // This pushes every keyword again. OnEnable runs before Start.
+        enabledCount++;
+        // The last OnDisable destroys the materials, and the next access recreates them without
+        // keywords. This pushes every keyword again. OnEnable runs before Start.
         _params.Init(true);
 
     }
 
     public void OnDisable()
     {
+        // The materials are shared, so they stay while another instance is still enabled.
+        if (--enabledCount > 0)
+            return;
+
         if (null != Mat)
             DestroyImmediate(Mat);
 
@@ -484,8 +490,11 @@ public class XUP_PostFX : MonoBehaviour
         Graphics.Blit(source, destination, Mat, 0);
 
 
-        // DOF_Frame and the bloom result exist only for this frame's composite.
+        // DOF_Frame and the bloom result exist only for this frame's composite, so neither the
+        // static nor the material keeps the released DOF_Frame.
         DropRT(DOF_Frame);
+        DOF_Frame = null;
+        Mat.SetTexture("_DOFTex", null);
         DropRT(bloom);
 
         if (ds != First_Sampling_Frame)
@@ -513,7 +522,7 @@ public class XUP_PostFX : MonoBehaviour
         {
 			// The angle, 0 to 180 degrees, is divided by 160 and clamped, so 160 degrees or more
 			// gives full dirt. At 80 degrees with intensity 1: exp(0.5) - 1 = 0.649.
-			float lightangle = Vector3.Angle(Camera.main.transform.forward, _params.LensDirtLight.transform.forward) / 160.0f;
+			float lightangle = Vector3.Angle(transform.forward, _params.LensDirtLight.transform.forward) / 160.0f;
 			
 			if ( lightangle < 0.0f ) lightangle = 0.0f;
 			if ( lightangle > 1.0f ) lightangle = 1.0f;

@@ -36,7 +36,8 @@ public class XUP_TransformModifier : MonoBehaviour {
 		
 		Vector3 MV = position_animation_multiplier * V;
 		// Local position is rebuilt from the original every frame, so other changes to it do not
-		// persist.
+		// persist; while a target is followed by position, FixedUpdate moves it instead.
+		if(target_to_follow == null || following_position_weight <= 0)
 		transform.localPosition = original_position + MV;
 	}
 

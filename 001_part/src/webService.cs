@@ -18,8 +18,7 @@ public class webService : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Headers are filled, but the WWW request is built from the url alone, so none of them are
-	/// sent.
+	/// Headers are filled and sent with the request.
 	/// </summary>
 	private IEnumerator callWs() {
 		string url = "http://service.example/ws-portlet/api/v1/user/info";
@@ -33,7 +32,7 @@ public class webService : MonoBehaviour {
 		headers.Add("Connection", "Keep-Alive");
 		
 		
-		WWW www = new WWW (url);
+		WWW www = new WWW (url, null, headers);
 		
 		yield return www;
 		

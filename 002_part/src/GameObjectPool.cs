@@ -96,9 +96,9 @@ using UnityScript.Lang;
 
    public static void RandomizeBuiltinArray (Array arr) {
           for (int i = arr.length - 1; i > 0; i--) {
-              // The upper bound of the int overload is exclusive, so rnd is in 0..i-1 and an
-              // element never stays in its own slot during its swap.
-              int rnd = Random.Range(0, i);
+              // The upper bound of the int overload is exclusive, so i + 1 lets rnd be any of
+              // 0..i and an element may stay in its own slot.
+              int rnd = Random.Range(0, i + 1);
               object tmp = arr[i];
               arr[i] = arr[rnd];
               arr[rnd] = tmp;

@@ -199,7 +199,7 @@ public class Tower : MonoBehaviour
                 Transform transform2 = null;
                 if (locator.childCount > 0)
                     transform2 = locator.GetChild(0);
-                ParticleSystem particleSystem = (ParticleSystem) (transform2).gameObject.GetComponent(typeof(ParticleSystem));
+                ParticleSystem particleSystem = transform2 ? (ParticleSystem) (transform2).gameObject.GetComponent(typeof(ParticleSystem)) : null;
                 if (particleSystem)
                     particleSystem.Play();
                 if (scr_main.getState() == mk_derby_main.STATE_TUTORIAL)

@@ -150,9 +150,9 @@ public class cutscene_result : MonoBehaviour
 			var _parentLoc = forceCast;
 			Transform _starParent = null;
 			// The stars are expected as the first child of each location; a location with no
-			// children leaves _starParent null.
+			// children leaves _starParent null and plays no stars.
 			if (_parentLoc.childCount > 0) _starParent = _parentLoc.GetChild(0);
-			var _psystem = (ParticleSystem)_starParent.gameObject.GetComponent(typeof(ParticleSystem));
+			var _psystem = _starParent ? (ParticleSystem)_starParent.gameObject.GetComponent(typeof(ParticleSystem)) : null;
 			if ((bool)_psystem) _psystem.Play();
 			time_surprise = 0;
 		}

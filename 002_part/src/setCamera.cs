@@ -299,8 +299,8 @@ for (; touch_index < arr2_length; touch_index++){
 		Vector3 topLeft = Camera.main.WorldToScreenPoint(   new Vector3(bounds.min.x, bounds.min.y, bounds.min.z));
 		
 		Vector3 bottomRight = Camera.main.WorldToScreenPoint(  new Vector3(bounds.max.x, bounds.max.y, bounds.max.z));
-		// Screen z is depth, so width uses x and height uses depth rather than screen y.
-		return new Rect(topLeft.x, topLeft.z, bottomRight.x - topLeft.x, bottomRight.z - topLeft.z);
+		// Screen z is depth, so the rect takes x and y.
+		return new Rect(topLeft.x, topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
 		
 	}
 	

@@ -45,7 +45,7 @@ public class Localization : MonoBehaviour
 	/// </summary>
 	public static void initLanguages(MultiImageButton but)
 	{
-		if (!LanguageManager.HasInstance) 
+		if (language_manager == null) 
 		{
 			language_manager = LanguageManager.Instance;
 		}
@@ -59,17 +59,15 @@ public class Localization : MonoBehaviour
 	public static string getSystemLanguage()
 	{
 		string sys=Application.systemLanguage.ToString ();
-		// The detected system language is overwritten here, so the lookup below always searches
-		// for "Italian".
-		sys="Italian";
 		List<SmartCultureInfo> lang=language_manager.GetSupportedLanguages();
 		for (int i = 0; i < lang.Count; i++) 
 		{
 			if (lang [i].englishName == sys)
 				return lang [i].languageCode;
 		}
+		// An unsupported device language falls back to "en", as in setLanguage.
 		SmartCultureInfo info = language_manager.GetSupportedSystemLanguage ();
-		return info.languageCode;
+		return info != null ? info.languageCode : "en";
 	}
 	public static void setLanguage(string lang)
 	{

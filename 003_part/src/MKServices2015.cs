@@ -141,7 +141,7 @@ public class MKServices2015 : MonoBehaviour {
 	public void readToken(string p_token)
 	{
 		// _END_GET acts as a guard so only one fetch runs at a time; it is cleared here and set
-		// again when parsing finishes or the token is rejected.
+		// again when parsing finishes or the request fails.
 		if ( p_token != null && p_token!=NO_TOKEN && _END_GET) {
 						_END_GET=false;
 						// Compared with the last token that returned data, so a different account
@@ -155,8 +155,8 @@ public class MKServices2015 : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Both requests must succeed before the token is stored; a failure with any other error leaves
-	/// _END_GET false until connectivity returns to online.
+	/// Both requests must succeed before the token is stored; a failure with any other error
+	/// reopens _END_GET so a later token can try again.
 	/// </summary>
 	IEnumerator callWs(string token)
 	{
@@ -185,10 +185,12 @@ public class MKServices2015 : MonoBehaviour {
 			_END_GET=true;
 			_INVALID=true;
 		}
+		else
+			_END_GET=true;
 	}
 	/// <summary>
 	/// Parent first with _adult 1, then each child with _adult 0; avatar images download one after
-	/// another. A repeated name would throw on Add and stop parsing before the flags are set.
+	/// another. A repeated child name keeps the last avatar of that name.
 	/// </summary>
 	IEnumerator ParseAvatarSettings()
 	{
@@ -218,7 +220,7 @@ public class MKServices2015 : MonoBehaviour {
 						user_child._adult = 0;
 						Debug.Log (" id_ :: " + user_child._user_id);
 		
-						_users_dictionary.Add (name, user_child);
+						_users_dictionary [name] = user_child;
 		}
 		_INVALID=false;
 		_NEED_REFRESH=true;

@@ -52,7 +52,7 @@ public class MultiImageButton : MonoBehaviour {
 				}
 		if (idx == -1) {
 						current_image_idx += 1;
-						if (current_image_idx == images.Count)
+						if (current_image_idx >= images.Count)
 								current_image_idx = 0;
 						but.image.sprite = images [current_image_idx];
 				}

@@ -91,6 +91,7 @@ namespace UnityEngine
         public Color GetColor(string name) { return Get<Vector4>(name); }
         public Color GetColor(int id) { return GetColor(Shader.NameOf(id)); }
         public void SetVector(string name, Vector4 value) { properties[name] = value; }
+        public void SetVector(int id, Vector4 value) { SetVector(Shader.NameOf(id), value); }
         public Vector4 GetVector(string name) { return Get<Vector4>(name); }
         public Vector4 GetVector(int id) { return GetVector(Shader.NameOf(id)); }
         public void SetTexture(string name, Texture value) { properties[name] = value; }

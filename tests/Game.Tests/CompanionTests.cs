@@ -123,7 +123,10 @@ public class CompanionTests : System.IDisposable
     public void TheWebServicePanelWritesWhatTheServiceAnswered()
     {
         Run.Start("--service", url);
+        System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+        server.output = requests.Add;
         Run.Do("send webService startWS");
         Assert.Equal("ERROR :: \n475 Invalid Token", Run.Find<Text>("webService/text_log").text);
+        Assert.Equal(new[] { "GET /ws-portlet/api/v1/user/info token MK_V1 YOUR_REPLY_TOKEN" }, requests);
     }
 }

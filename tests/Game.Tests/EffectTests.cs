@@ -45,6 +45,25 @@ public class EffectTests
         fx.OnValidate();
         Run.Do("wait 0.02");
         Assert.Equal(new[] { XUP_PostFX.First_Sampling_Frame }, RenderTexture.temporaries);
+
+        // With bloom off there is no DOF frame: the released one of the last bloom frame is gone.
+        fx._params.BloomEnabled = false;
+        fx.OnValidate();
+        Run.Do("wait 0.02");
+        Assert.Null(XUP_PostFX.DOF_Frame);
+        Assert.Null(XUP_PostFX.Mat.GetTexture("_DOFTex"));
+
+        // A second camera's dirt follows that camera, looking along the light; disabling it leaves
+        // the shared materials and their keywords to the main camera.
+        GameObject second = new GameObject("second camera", typeof(Camera));
+        XUP_PostFX other = second.AddComponent<XUP_PostFX>();
+        other._params.LensDirtLight = light;
+        other.OnRenderImage(new RenderTexture(1024, 720, 0), new RenderTexture(1024, 720, 0));
+        Near(0, XUP_PostFX.Mat.GetFloat("_DirtIntensity"));
+        other.enabled = false;
+        Run.Do("wait 0.02");
+        Assert.True(XUP_PostFX.Mat.IsKeywordEnabled("DOF_ENABLED"));
+        Assert.True(XUP_PostFX.BloomMat.IsKeywordEnabled("BLOOM_SAMPLES_3"));
     }
 
     [Fact]
@@ -146,14 +165,15 @@ public class EffectTests
         Near(45, g.transform.localEulerAngles.y);
         Near(2 + Mathf.Sin(6.2831855f * Time.time * 0.25f), g.transform.localPosition.y);
 
-        // Update rebuilds the local position each frame, so following shows in the rotation.
         GameObject follow = new GameObject("followed");
+        follow.transform.position = new Vector3(4, 6, 8);
         follow.transform.rotation = Quaternion.Euler(0, 135, 0);
         m.target_to_follow = follow.transform;
         m.following_rotation_weight = 0.5f;
         m.constant_rotation_speed_by_time = Vector3.zero;
         EngineHost.Frame();
         Near(90, g.transform.eulerAngles.y);
+        Near(0, Vector3.Distance(follow.transform.position, g.transform.position));
         m.target_to_follow = null;
         GameObject look = new GameObject("looked at");
         look.transform.position = g.transform.position + new Vector3(0, 0, 5);

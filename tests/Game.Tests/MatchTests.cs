@@ -70,6 +70,9 @@ public class MatchTests
     public void RoundsEndInTheResultCutsceneAndThreeWinsEndTheMatch()
     {
         Run.Match();
+        // Locations without their star effect still take and show the surprises.
+        foreach (string name in Scene.TowerNames)
+            for (int i = 1; i <= 5; i++) Object.DestroyImmediate(Run.Tower(name).transform.Find("tower/locator_" + i).GetChild(0).gameObject);
         Run.Until(() => Run.Main.getState() == mk_derby_main.STATE_END_ROUND, 120);
         Assert.True(Run.Printed("Animator Canvas: end_game"));
         Assert.Matches(@"GA event ROUND / \d*0 / ", Run.Output.Find(l => l.StartsWith("GA event ROUND")));
@@ -87,6 +90,7 @@ public class MatchTests
         Assert.Equal(mk_derby_main.STATE_GAME, Run.Main.getState());
         Run.Do("send Canvas goToMenu");
         Assert.Equal(mk_derby_main.STATE_MENU, Run.Main.getState());
+        Assert.Empty(EngineHost.exceptions);
     }
 
     [Fact]

@@ -14,6 +14,8 @@ public class OptionsTests
     public void TheLanguageStartsFromTheSystemOneAndStepsToTheNext()
     {
         Run.Start();
+        Assert.Equal("B_en", LanguageImage.sprite.name);
+        Run.Do("send Canvas changeLanguage true");
         Assert.Equal("B_it", LanguageImage.sprite.name);
         Run.Do("send Canvas changeLanguage true");
         Assert.Equal("B_pl", LanguageImage.sprite.name);
@@ -24,6 +26,23 @@ public class OptionsTests
         Assert.Equal("B_en", LanguageImage.sprite.name);
         Assert.Equal("Select your tower", Canvas.ui_text_select.text);
         Assert.Same(Canvas.font_base, Canvas.opt_title.font);
+
+        // A language manager made before the first initLanguages is the one the texts come from.
+        typeof(Localization).GetField("language_manager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        Localization.initLanguages(null);
+        Assert.Equal("Options", Localization.getText("MKChallenge.Options"));
+
+        // A Polish device starts in Polish; a device language with no texts starts in English.
+        try
+        {
+            Application.systemLanguage = SystemLanguage.Polish;
+            Run.Start();
+            Assert.Equal("B_pl", LanguageImage.sprite.name);
+            Application.systemLanguage = SystemLanguage.Russian;
+            Run.Start();
+            Assert.Equal("B_en", LanguageImage.sprite.name);
+        }
+        finally { Application.systemLanguage = SystemLanguage.English; }
     }
 
     [Fact]
@@ -53,14 +72,14 @@ public class OptionsTests
         Assert.False(File.Exists(SaveFile));
         Run.Do("send Canvas changeLanguage true", "send Canvas switchMusic true", "send Canvas exitOptions");
         Assert.True(File.Exists(SaveFile));
-        Assert.True(Run.Printed("GA event settings / setLanguage / pl"));
+        Assert.True(Run.Printed("GA event settings / setLanguage / it"));
         Assert.True(Run.Printed("GA event settings / switchMusic / OFF"));
 
         Run.Start("--save", folder);
         Assert.False(Canvas.sound_on);
         Assert.False(Run.Printed("Play MAIN_MENU"));
-        Assert.Equal("B_pl", LanguageImage.sprite.name);
-        Assert.Equal("pl", SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
+        Assert.Equal("B_it", LanguageImage.sprite.name);
+        Assert.Equal("it", SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
     }
 
     [Fact]
@@ -117,7 +136,7 @@ public class OptionsTests
 
         Run.Do("send Canvas openTermCondition");
         Swipe(Wanted());
-        Assert.True(Run.Printed("Application.OpenURL https://example.com/terms/it"));
+        Assert.True(Run.Printed("Application.OpenURL https://example.com/terms/en"));
 
         Run.Do("send Canvas startDownload", "down 500 400", "up 500 400");
         Assert.False(gate.enabled);
