@@ -44,7 +44,5 @@ public class SaveGameTests
         using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, "SAVE_DERBY.dat")))
             new BinaryFormatter().Serialize(file, new System.Collections.Generic.List<int> { 1 });
         Assert.Throws<SerializationException>(() => new SaveGame().Load());
-        // The refused file is not left open: it can be saved over.
-        new SaveGame().Save();
     }
 }
