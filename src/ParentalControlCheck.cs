@@ -116,9 +116,9 @@ public class ParentalControlCheck : MonoBehaviour {
 
     public void StartGesture(PARENTAL_CONTROL_ACTION action)
     {
-        // Integer Random.Range excludes the upper bound, so only values 0 to 3 are picked, never
+        // Integer Random.Range excludes the upper bound, so only the four swipes are picked, never
         // GESTURE_FAILED.
-        required_gesture = (PARENTAL_CONTROL_GESTURE)Random.Range(0, 4);
+        required_gesture = (PARENTAL_CONTROL_GESTURE)Random.Range(0, (int)PARENTAL_CONTROL_GESTURE.GESTURES_NUM);
 
         ui_canvas.setFont(text);
 

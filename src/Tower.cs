@@ -81,7 +81,7 @@ public class Tower : MonoBehaviour
         if (go_arm_child)
         {
             Animator animator = (Animator) go_arm_child.GetComponent("Animator");
-            animator.SetInteger("set_anim", 0);
+            animator.SetInteger("set_anim", mk_parameter.ARM_WAIT);
         }
 
         if (go_arm)
@@ -189,7 +189,7 @@ public class Tower : MonoBehaviour
                 if (_define_surprise)
                     _define_surprise.collectSurprise();
                 GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxButtonHand_2");
-                GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", 5);
+                GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", (int) SoundsNames.OBJECT_CHACED);
                 Transform transform1 = transform.Find(RuntimeServices.op_Addition("tower/pedana_", count_surprise));
                 if (transform1)
                 {
@@ -266,7 +266,7 @@ public class Tower : MonoBehaviour
 
     public virtual void refreshLight()
     {
-        for (int index = 1; index <= 3; ++index)
+        for (int index = 1; index <= mk_parameter.NUM_MAX_WIN; ++index)
         {
             GameObject gameObject1 = transform.Find(RuntimeServices.op_Addition("interface/light_", index)).gameObject;
             GameObject gameObject2 = transform.Find(RuntimeServices.op_Addition("interface/base_light_", index)).gameObject;
@@ -454,7 +454,7 @@ public class Tower : MonoBehaviour
         // One second after the hold ends, the result cutscene closes and the tower deactivates.
         if (!(g_delay > single + 1))
             return;
-        animator.SetInteger("set_anim", 0);
+        animator.SetInteger("set_anim", mk_parameter.ARM_WAIT);
         GameObject gameObject = GameObject.Find("global/Main Camera");
         cutscene_result cutsceneResult = (cutscene_result) gameObject.GetComponent("cutscene_result");
         cutsceneResult.endCutScene();
@@ -494,8 +494,8 @@ public class Tower : MonoBehaviour
             GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxOpenDoor");
         }
         Animator animator = (Animator) go_arm_child.GetComponent("Animator");
-        if (g_delay > mk_parameter.WAIT_START - 0.1f && animator.GetInteger("set_anim") != 1)
-            animator.SetInteger("set_anim", 1);
+        if (g_delay > mk_parameter.WAIT_START - 0.1f && animator.GetInteger("set_anim") != mk_parameter.ARM_START)
+            animator.SetInteger("set_anim", mk_parameter.ARM_START);
         if (!(g_delay >= mk_parameter.WAIT_START))
             return;
         updateMoveEnter(false);
@@ -810,7 +810,7 @@ public class Tower : MonoBehaviour
                         num_anim_winn_all = 21;
                     num_anim_winn_all = 22;
                 }
-                animator2.SetInteger("set_anim", 0);
+                animator2.SetInteger("set_anim", mk_parameter.ARM_WAIT);
                 g_delay = 0;
                 return;
             }
@@ -935,8 +935,8 @@ public class Tower : MonoBehaviour
             if (_define_surprise && _define_surprise.isFree())
             {
                 Animator animator = (Animator) go_arm_child.GetComponent("Animator");
-                animator.SetInteger("set_anim", 3);
-                // Animation 3 plays the grab, and the prize is told where it will be held.
+                animator.SetInteger("set_anim", mk_parameter.ARM_TAKE);
+                // The take animation plays the grab, and the prize is told where it will be held.
                 _define_surprise.setWaitToCollect((loc_surprise).transform.position);
                 surprise = p_spr;
             }

@@ -347,8 +347,7 @@ public class UI_Canvas : MonoBehaviour {
 
     public void deactivateTowers(){
         foreach(Tower t in towers_3d){
-            // State 7 is applied to every registered tower; its meaning is defined in Tower.
-            t.setState(7);
+            t.setState(mk_parameter.STATE_WAIT_TO_SELECT);
         }
     }
 

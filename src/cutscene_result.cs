@@ -140,9 +140,9 @@ public class cutscene_result : MonoBehaviour
 		}
 		else
 		{
-			// The sound id grows with each reveal: the first surprise plays 6, the second 7, and
-			// so on.
-			GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", 5+view_surprise+1);
+			// The sound id grows with each reveal: the first surprise plays OBJECT_CHACED_1, the
+			// second OBJECT_CHACED_2, and so on.
+			GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", (int)SoundsNames.OBJECT_CHACED+view_surprise+1);
 			var _gametemp = winner_tower.ar_collected[view_surprise] as GameObject;
 			_gametemp.SetActive(true);
 			var _obj = winner_tower.ar_loc_surpise[view_surprise];

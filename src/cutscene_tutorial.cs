@@ -175,13 +175,13 @@ public class cutscene_tutorial : MonoBehaviour {
         // blocca le torri
         foreach(Tower t in towers)
         {
-            // Locks all towers with state 100; the blue one is reopened only on the first pass.
-            t.setState(100);
+            // Locks all towers; the blue one is reopened only on the first pass.
+            t.setState(mk_parameter.STATE_DEACTIVATE);
         }
         // b_enter alternates between the two tutorial passes: true spawns the surprise and aims,
         // false ends and returns to the canvas.
         if (this.b_enter)
-		    tower_blue.setState(0);
+		    tower_blue.setState(mk_parameter.STATE_START);
     }
     
     public void setupTutorial()

@@ -91,8 +91,8 @@ public class mk_derby_main : MonoBehaviour
 		if (state_game == STATE_SELECT)
 		{
 			// During selection, a tower that grabs something is returned to waiting-to-select
-			// instead of collecting; this assumes exactly four towers.
-			for (var _i = 0; _i < 4; _i++) if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(_towers[_i].getState(), mk_parameter.STATE_COLLECT)) _towers[_i].setState(mk_parameter.STATE_WAIT_TO_SELECT);
+			// instead of collecting; this assumes exactly NUM_PLAYER towers.
+			for (var _i = 0; _i < mk_parameter.NUM_PLAYER; _i++) if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(_towers[_i].getState(), mk_parameter.STATE_COLLECT)) _towers[_i].setState(mk_parameter.STATE_WAIT_TO_SELECT);
 		}
 		if (state_game == STATE_MENU && Input.GetKeyDown(KeyCode.Escape)) Application.Quit();
 	}
@@ -260,8 +260,7 @@ public class mk_derby_main : MonoBehaviour
 			GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("GA_endRound", _time_round);
 			anim_canvas.SetTrigger("end_game");
 			var _value = _tower_obj.setWin();
-			// A third round win ends the match, matching NUM_MAX_WIN.
-			if (_value >= 3)
+			if (_value >= mk_parameter.NUM_MAX_WIN)
 			{
 				_endGame = true;
 				setState(STATE_END_MATCH);

@@ -26,7 +26,7 @@ public class setCamera : MonoBehaviour {
 	
 	public setCamera () {
 		// One slot per tower: 0 green, 1 blue, 2 violet, 3 orange, set in repositionArena.
-		arr_TouchThing = new TouchThing[4];
+		arr_TouchThing = new TouchThing[mk_parameter.NUM_PLAYER];
 	}
 	
 	public virtual void Awake () {
@@ -105,7 +105,7 @@ for (; touch_index < arr2_length; touch_index++){
 	public virtual void checkAction ( bool p_down, Vector2 p_position ) {
 		// A point can fall in more than one rect only if they overlap; each such tower gets the
 		// action.
-		for(int i=0; i < 4; i++) {
+		for(int i=0; i < mk_parameter.NUM_PLAYER; i++) {
 			if((arr_TouchThing[i]._rect).Contains(p_position)){
 				
 				actionTower(arr_TouchThing[i]._tower, p_down);
