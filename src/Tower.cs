@@ -49,7 +49,7 @@ public class Tower : MonoBehaviour
     private bool b_stop_deltaTime;
     private bool b_countdown_ai;
     public float g_multiply;
-    private object start_rotation;
+    private Quaternion start_rotation;
     public int num_anim_winn_all;
     public float timer_wait = -1f;
     public GameObject ia_target;
@@ -90,23 +90,23 @@ public class Tower : MonoBehaviour
             start_rot = go_arm.transform.localRotation.eulerAngles.y;
         // The tower relies on objects named Canvas, _script and, later, Audio and global/Main
         // Camera existing in the scene.
-        Transform transform1 = GameObject.Find("Canvas").transform;
-        ui_anim = (Animator) transform1.GetComponent("Animator");
-        GameObject gameObject1 = GameObject.Find("_script");
-        scr_main = (mk_derby_main) gameObject1.GetComponent("mk_derby_main");
-        scr_params = (mk_parameter) gameObject1.GetComponent("mk_parameter");
+        Transform canvas = GameObject.Find("Canvas").transform;
+        ui_anim = (Animator) canvas.GetComponent("Animator");
+        GameObject controller = GameObject.Find("_script");
+        scr_main = (mk_derby_main) controller.GetComponent("mk_derby_main");
+        scr_params = (mk_parameter) controller.GetComponent("mk_parameter");
         rot_dx = true;
         ar_loc_surpise = new Array();
         // Only locators that exist get a particle child and enter ar_loc_surpise, and only when a
         // particle prefab is set; the list order is the order prizes are stored in.
         for (int index = 1; index <= 5; ++index)
         {
-            Transform transform2 = transform.Find(RuntimeServices.op_Addition("tower/locator_", index));
-            if (transform2 && _obj_particle)
+            Transform locator = transform.Find(RuntimeServices.op_Addition("tower/locator_", index));
+            if (locator && _obj_particle)
             {
-                GameObject gameObject2 = Instantiate(_obj_particle, transform2.position, transform2.rotation) as GameObject;
-                gameObject2.transform.parent = transform2;
-                ar_loc_surpise.Push(transform2);
+                GameObject particle = Instantiate(_obj_particle, locator.position, locator.rotation) as GameObject;
+                particle.transform.parent = locator;
+                ar_loc_surpise.Push(locator);
             }
         }
 
@@ -119,16 +119,15 @@ public class Tower : MonoBehaviour
         ar_collected.Clear();
         // The button and the tower body are the objects whose materials switch between the active
         // and inactive look.
-        GameObject gameObject = transform.Find("interface/parent_button/_button").gameObject;
-        if (gameObject != null)
+        GameObject switch_object = transform.Find("interface/parent_button/_button").gameObject;
+        if (switch_object != null)
         {
-            switch_materials.Add(gameObject);
-            anim_button = (Animator) (gameObject.transform).GetComponent("Animator");
+            switch_materials.Add(switch_object);
+            anim_button = (Animator) switch_object.transform.GetComponent("Animator");
         }
-        gameObject = null;
-        gameObject = transform.Find("tower/torre").gameObject;
-        if (gameObject != null)
-            switch_materials.Add(gameObject);
+        switch_object = transform.Find("tower/torre").gameObject;
+        if (switch_object != null)
+            switch_materials.Add(switch_object);
         ui_arrow = GameObject.Find(RuntimeServices.op_Addition("Canvas/pregame_page/arrow_select_", _name));
         first_select = true;
         // The arm timer runs by default; only the tutorial pauses it.
@@ -140,8 +139,8 @@ public class Tower : MonoBehaviour
         g_delay = g_delay + Time.deltaTime;
         if (g_delay <= 2.0)
             return;
-        Transform transform = GameObject.Find("Canvas/tutorialPlay_page").transform;
-        Animator animator = (Animator) transform.GetComponent("Animator");
+        Transform tutorial_page = GameObject.Find("Canvas/tutorialPlay_page").transform;
+        Animator animator = (Animator) tutorial_page.GetComponent("Animator");
         animator.SetTrigger("fade_in");
         g_delay = 0;
         setState(mk_parameter.STATE_DEACTIVATE);
@@ -154,12 +153,9 @@ public class Tower : MonoBehaviour
             surprise.transform.position = loc_surprise.position;
             // The held prize is pinned each frame 0.2 units above the hand locator so it rides
             // with the arm.
-            float num = surprise.transform.position.y + 0.2f;
             Vector3 position = surprise.transform.position;
-            float single;
-            position.y = single = num;
-            Vector3 vector3;
-            surprise.transform.position = vector3 = position;
+            position.y += 0.2f;
+            surprise.transform.position = position;
         }
 
         // Outside game, tutorial and menu the wait restarts, so a prize is only stored once play
@@ -190,16 +186,16 @@ public class Tower : MonoBehaviour
                     _define_surprise.collectSurprise();
                 GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxButtonHand_2");
                 GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", (int) SoundsNames.OBJECT_CHACED);
-                Transform transform1 = transform.Find(RuntimeServices.op_Addition("tower/pedana_", count_surprise));
-                if (transform1)
+                Transform platform = transform.Find(RuntimeServices.op_Addition("tower/pedana_", count_surprise));
+                if (platform)
                 {
-                    setMaterialColor setMaterialColor = (setMaterialColor) transform1.GetComponent("setMaterialColor");
+                    setMaterialColor setMaterialColor = (setMaterialColor) platform.GetComponent("setMaterialColor");
                     setMaterialColor.SetColor(Color.white);
                 }
-                Transform transform2 = null;
+                Transform effect = null;
                 if (locator.childCount > 0)
-                    transform2 = locator.GetChild(0);
-                ParticleSystem particleSystem = transform2 ? (ParticleSystem) (transform2).gameObject.GetComponent(typeof(ParticleSystem)) : null;
+                    effect = locator.GetChild(0);
+                ParticleSystem particleSystem = effect ? (ParticleSystem) effect.gameObject.GetComponent(typeof(ParticleSystem)) : null;
                 if (particleSystem)
                     particleSystem.Play();
                 if (scr_main.getState() == mk_derby_main.STATE_TUTORIAL)
@@ -268,18 +264,18 @@ public class Tower : MonoBehaviour
     {
         for (int index = 1; index <= mk_parameter.NUM_MAX_WIN; ++index)
         {
-            GameObject gameObject1 = transform.Find(RuntimeServices.op_Addition("interface/light_", index)).gameObject;
-            GameObject gameObject2 = transform.Find(RuntimeServices.op_Addition("interface/base_light_", index)).gameObject;
-            Renderer renderer = (gameObject2.transform).GetComponent<Renderer>();
+            GameObject light = transform.Find(RuntimeServices.op_Addition("interface/light_", index)).gameObject;
+            GameObject base_light = transform.Find(RuntimeServices.op_Addition("interface/base_light_", index)).gameObject;
+            Renderer renderer = base_light.transform.GetComponent<Renderer>();
             // One light is lit for each round won, covering up to three.
             if (round_win >= index)
             {
-                gameObject1.SetActive(true);
+                light.SetActive(true);
                 renderer.material.mainTexture = _light_texture[1];
             }
             else
             {
-                gameObject1.SetActive(false);
+                light.SetActive(false);
                 renderer.material.mainTexture = _light_texture[0];
             }
         }
@@ -287,17 +283,14 @@ public class Tower : MonoBehaviour
 
     public virtual void updateRewind()
     {
-        float num = scr_params.HAND_SPEED_MOVE * Time.deltaTime;
-        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_home.position, num);
+        float step = scr_params.HAND_SPEED_MOVE * Time.deltaTime;
+        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_home.position, step);
         if (surprise != null)
         {
             surprise.transform.position = loc_surprise.position;
-            float num1 = surprise.transform.position.y + 0.2f;
             Vector3 position = surprise.transform.position;
-            float single;
-            position.y = single = num1;
-            Vector3 vector3;
-            surprise.transform.position = vector3 = position;
+            position.y += 0.2f;
+            surprise.transform.position = position;
         }
         // Rewind is shared by WAIT_TO_SELECT and REWIND; in WAIT_TO_SELECT the arm only returns
         // home and never moves on to collecting.
@@ -309,17 +302,17 @@ public class Tower : MonoBehaviour
 
     public virtual void updateMove()
     {
-        float num = scr_params.HAND_SPEED_MOVE * Time.deltaTime;
+        float step = scr_params.HAND_SPEED_MOVE * Time.deltaTime;
         if (surprise != null)
         {
             // While a prize is held the hand moves at a fixed 1 unit per second instead of
             // HAND_SPEED_MOVE.
-            num = 1 * Time.deltaTime;
-            go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, new Vector3(surprise.transform.position.x, go_arm_child.position.y, surprise.transform.position.z) - new Vector3(loc_surprise.position.x, go_arm_child.position.y, loc_surprise.position.z), num);
+            step = 1 * Time.deltaTime;
+            go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, new Vector3(surprise.transform.position.x, go_arm_child.position.y, surprise.transform.position.z) - new Vector3(loc_surprise.position.x, go_arm_child.position.y, loc_surprise.position.z), step);
         }
         else
         {
-            go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target.position, num);
+            go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target.position, step);
         }
         // MoveTowards lands exactly on the target, so this exact comparison does end the move.
         if (go_arm_child.position != target.position)
@@ -331,14 +324,14 @@ public class Tower : MonoBehaviour
     {
         if (!go_arm_child)
             return;
-        float num = scr_params.HAND_SPEED_RETURN * Time.deltaTime;
-        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_reset.position, num);
+        float step = scr_params.HAND_SPEED_RETURN * Time.deltaTime;
+        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_reset.position, step);
         if (go_arm_child.position != target_reset.position)
             return;
         if (scr_main.getState() == mk_derby_main.STATE_TUTORIAL)
         {
-            Transform transform = GameObject.Find("Canvas/tutorialPlay_page").transform;
-            Animator animator = (Animator) transform.GetComponent("Animator");
+            Transform tutorial_page = GameObject.Find("Canvas/tutorialPlay_page").transform;
+            Animator animator = (Animator) tutorial_page.GetComponent("Animator");
             animator.SetTrigger("loop_hand");
             setDeltaTimeArm(true);
         }
@@ -359,9 +352,9 @@ public class Tower : MonoBehaviour
 
     public virtual void updateRotate()
     {
-        float num = scr_params.HAND_SPEED_ROTATION;
+        float speed = scr_params.HAND_SPEED_ROTATION;
         if (!rot_dx)
-            num = -num;
+            speed = -speed;
         float deltaTime = Time.deltaTime;
         // With b_stop_deltaTime set, both the swing and the inactivity timer freeze.
         if (b_stop_deltaTime)
@@ -386,7 +379,7 @@ public class Tower : MonoBehaviour
             refreshSelectableTower();
         }
         if (go_arm)
-            go_arm.Rotate(0, num * deltaTime, 0);
+            go_arm.Rotate(0, speed * deltaTime, 0);
         Vector3 localEulerAngles = go_arm.transform.localRotation.eulerAngles;
         // The arm swings between start_rot minus and plus HAND_MOVE_RANGE, clamping and reversing
         // at each end. For example, with start_rot 90 and a range of 40 it turns back at 130 and
@@ -401,28 +394,25 @@ public class Tower : MonoBehaviour
             localEulerAngles.y = start_rot - scr_params.HAND_MOVE_RANGE;
             rot_dx = true;
         }
-        Vector3 vector31 = localEulerAngles;
         Quaternion localRotation = go_arm.transform.localRotation;
-        Vector3 vector3;
-        localRotation.eulerAngles = vector3 = vector31;
-        Quaternion quaternion;
-        go_arm.transform.localRotation = quaternion = localRotation;
+        localRotation.eulerAngles = localEulerAngles;
+        go_arm.transform.localRotation = localRotation;
         // Stores the signed swing speed, so its sign shows the current direction.
-        g_multiply = num;
+        g_multiply = speed;
     }
 
     public virtual void resetRotation()
     {
-        go_arm.transform.rotation = (Quaternion) start_rotation;
+        go_arm.transform.rotation = start_rotation;
     }
 
     public virtual void updateWin()
     {
-        float num = 0.3f;
+        float wait_win = 0.3f;
         if (go_arm_child == null)
             return;
         g_delay = g_delay + Time.deltaTime;
-        if (g_delay > num - 0.9f && g_delay < 2.5f && anim_door && !anim_door.GetBool("open"))
+        if (g_delay > wait_win - 0.9f && g_delay < 2.5f && anim_door && !anim_door.GetBool("open"))
         {
             anim_door.SetBool("open", true);
             GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxOpenDoor");
@@ -433,47 +423,46 @@ public class Tower : MonoBehaviour
             GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxOpenDoor");
         }
         Animator animator = (Animator) go_arm_child.GetComponent("Animator");
-        if (g_delay > num - 0.1f && animator.GetInteger("set_anim") != num_anim_winn_all)
+        if (g_delay > wait_win - 0.1f && animator.GetInteger("set_anim") != num_anim_winn_all)
         {
             animator.SetInteger("set_anim", num_anim_winn_all);
             GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxWin");
         }
-        float single = 3f;
+        float hold_time = 3f;
         // How long the arm stays out depends on the win animation: 3 seconds by default, 4.7 for
         // 20, 5.7 for 21 and 4.2 for 22. After that the arm heads home.
         if (num_anim_winn_all == 20)
-            single = 4.7f;
+            hold_time = 4.7f;
         else if (num_anim_winn_all == 21)
-            single = 5.7f;
+            hold_time = 5.7f;
         else if (num_anim_winn_all == 22)
-            single = 4.2f;
-        if (g_delay < single)
+            hold_time = 4.2f;
+        if (g_delay < hold_time)
             updateMoveEnter(true);
         else
             updateMoveReset();
         // One second after the hold ends, the result cutscene closes and the tower deactivates.
-        if (!(g_delay > single + 1))
+        if (!(g_delay > hold_time + 1))
             return;
         animator.SetInteger("set_anim", mk_parameter.ARM_WAIT);
-        GameObject gameObject = GameObject.Find("global/Main Camera");
-        cutscene_result cutsceneResult = (cutscene_result) gameObject.GetComponent("cutscene_result");
+        GameObject main_camera = GameObject.Find("global/Main Camera");
+        cutscene_result cutsceneResult = (cutscene_result) main_camera.GetComponent("cutscene_result");
         cutsceneResult.endCutScene();
         setState(mk_parameter.STATE_DEACTIVATE);
     }
 
     public virtual void updateMoveReset()
     {
-        float num = scr_params.HAND_SPEED_ENTER * Time.deltaTime;
-        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_home.position, num);
+        float step = scr_params.HAND_SPEED_ENTER * Time.deltaTime;
+        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_home.position, step);
     }
 
     public virtual void updateMoveEnter(bool win_final)
     {
         if (!go_arm_child)
             return;
-        float num = scr_params.HAND_SPEED_ENTER * Time.deltaTime;
-        Vector3 vector3 = target_reset.position;
-        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, vector3, num);
+        float step = scr_params.HAND_SPEED_ENTER * Time.deltaTime;
+        go_arm_child.position = Vector3.MoveTowards(go_arm_child.position, target_reset.position, step);
         // Reaching the reset point starts the swing, except in the final win or while the tower is
         // only selected in pregame.
         if (go_arm_child.position != target_reset.position || win_final || RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_SELECTED))
@@ -528,10 +517,9 @@ public class Tower : MonoBehaviour
                         if (ai_player)
                             UpdateIA();
                         updateRotate();
-                        Camera camera = null;
-                        camera = (Camera) (GameObject.Find("global/Main Camera").transform).GetComponent("Camera");
-                        GameObject gameObject = transform.Find("interface/parent_button/_button").gameObject;
-                        Vector3 vector3 = camera.WorldToScreenPoint(gameObject.transform.position);
+                        Camera camera = (Camera) GameObject.Find("global/Main Camera").transform.GetComponent("Camera");
+                        GameObject button = transform.Find("interface/parent_button/_button").gameObject;
+                        Vector3 vector3 = camera.WorldToScreenPoint(button.transform.position);
                     }
                     else
                     {
@@ -644,23 +632,23 @@ public class Tower : MonoBehaviour
         {
             for (int index = 0; index < switch_materials.Count; ++index)
             {
-                GameObject gameObject = switch_materials[index];
-                gameObject.GetComponent<Renderer>().material = mat_tower[MAT_DEACTIVE];
+                GameObject switch_object = switch_materials[index];
+                switch_object.GetComponent<Renderer>().material = mat_tower[MAT_DEACTIVE];
             }
             particles_pos.SetActive(true);
-            (transform.Find("interface/parent_button/_button")).gameObject.GetComponent<Renderer>().material = mat_button[MAT_DEACTIVE];
-            (transform.Find("interface/PortaLuci")).gameObject.GetComponent<Renderer>().material = mat_light[MAT_DEACTIVE];
+            transform.Find("interface/parent_button/_button").gameObject.GetComponent<Renderer>().material = mat_button[MAT_DEACTIVE];
+            transform.Find("interface/PortaLuci").gameObject.GetComponent<Renderer>().material = mat_light[MAT_DEACTIVE];
         }
         else
         {
             for (int index = 0; index < switch_materials.Count; ++index)
             {
-                GameObject gameObject = switch_materials[index];
-                gameObject.GetComponent<Renderer>().material = mat_tower[MAT_ACTIVE];
+                GameObject switch_object = switch_materials[index];
+                switch_object.GetComponent<Renderer>().material = mat_tower[MAT_ACTIVE];
             }
             particles_pos.SetActive(false);
-            (transform.Find("interface/parent_button/_button")).gameObject.GetComponent<Renderer>().material = mat_button[MAT_ACTIVE];
-            (transform.Find("interface/PortaLuci")).gameObject.GetComponent<Renderer>().material = mat_light[MAT_ACTIVE];
+            transform.Find("interface/parent_button/_button").gameObject.GetComponent<Renderer>().material = mat_button[MAT_ACTIVE];
+            transform.Find("interface/PortaLuci").gameObject.GetComponent<Renderer>().material = mat_light[MAT_ACTIVE];
             resetTimerInctive();
         }
     }
@@ -681,12 +669,12 @@ public class Tower : MonoBehaviour
     {
         for (int index = 0; index < switch_materials.Count; ++index)
         {
-            GameObject gameObject = switch_materials[index];
-            gameObject.GetComponent<Renderer>().material = mat_tower[MAT_ACTIVE];
+            GameObject switch_object = switch_materials[index];
+            switch_object.GetComponent<Renderer>().material = mat_tower[MAT_ACTIVE];
         }
         particles_pos.SetActive(false);
-        (transform.Find("interface/parent_button/_button")).gameObject.GetComponent<Renderer>().material = mat_button[MAT_ACTIVE];
-        (transform.Find("interface/PortaLuci")).gameObject.GetComponent<Renderer>().material = mat_light[MAT_ACTIVE];
+        transform.Find("interface/parent_button/_button").gameObject.GetComponent<Renderer>().material = mat_button[MAT_ACTIVE];
+        transform.Find("interface/PortaLuci").gameObject.GetComponent<Renderer>().material = mat_light[MAT_ACTIVE];
         if (ui_arrow)
             ui_arrow.SetActive(false);
         if (!selected)
@@ -727,18 +715,6 @@ public class Tower : MonoBehaviour
         }
         else
         {
-            int index;
-            GameObject gameObject;
-            Animator animator;
-            Animator animator1;
-            Transform cubeButton;
-            tower_input _tower_input;
-            Animator animator2;
-            float rand_num;
-            Transform transform1;
-            tower_input _tower_input1;
-            define_surprise _define_surprise;
-            Rigidbody rigidbody;
             if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WAIT_TO_SELECT))
             {
                 // Waiting for selection puts the tower under computer control, centres the arm,
@@ -746,36 +722,32 @@ public class Tower : MonoBehaviour
                 ai_player = true;
                 if (go_arm)
                 {
-                    float start_rota = start_rot;
                     Quaternion localRotation = go_arm.transform.localRotation;
                     Vector3 eulerAngles = localRotation.eulerAngles;
-                    float single;
-                    eulerAngles.y = single = start_rota;
-                    Vector3 vector3;
-                    localRotation.eulerAngles = vector3 = eulerAngles;
-                    Quaternion quaternion;
-                    go_arm.transform.localRotation = quaternion = localRotation;
+                    eulerAngles.y = start_rot;
+                    localRotation.eulerAngles = eulerAngles;
+                    go_arm.transform.localRotation = localRotation;
                 }
-                for (index = 0; index < switch_materials.Count; ++index)
+                for (int index = 0; index < switch_materials.Count; ++index)
                 {
-                    gameObject = switch_materials[index];
-                    gameObject.GetComponent<Renderer>().material = mat_tower[MAT_DEACTIVE];
+                    GameObject switch_object = switch_materials[index];
+                    switch_object.GetComponent<Renderer>().material = mat_tower[MAT_DEACTIVE];
                 }
                 particles_pos.SetActive(true);
                 ui_arrow.SetActive(true);
-                (transform.Find("interface/parent_button/_button")).gameObject.GetComponent<Renderer>().material = mat_button[MAT_DEACTIVE];
-                (transform.Find("interface/PortaLuci")).gameObject.GetComponent<Renderer>().material = mat_light[MAT_DEACTIVE];
+                transform.Find("interface/parent_button/_button").gameObject.GetComponent<Renderer>().material = mat_button[MAT_DEACTIVE];
+                transform.Find("interface/PortaLuci").gameObject.GetComponent<Renderer>().material = mat_light[MAT_DEACTIVE];
                 anim_door.SetBool("open", false);
                 GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxOpenDoor");
                 // The "not ready" trigger plays only after a first selection has happened.
                 if (scr_main.checkTower() == 0 && !first_select)
                 {
-                    animator = (GameObject.Find("Canvas").GetComponent<Animator>());
+                    Animator animator = GameObject.Find("Canvas").GetComponent<Animator>();
                     animator.SetTrigger("no_ready_pregame");
                 }
-                animator1 = (Animator) go_arm_child.GetComponent("Animator");
+                Animator arm_animator = (Animator) go_arm_child.GetComponent("Animator");
                 // Sets arm animation 100 for the waiting-to-select pose.
-                animator1.SetInteger("set_anim", 100);
+                arm_animator.SetInteger("set_anim", 100);
                 return;
             }
             if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_START))
@@ -788,10 +760,10 @@ public class Tower : MonoBehaviour
                     if (scr_main.getState() == mk_derby_main.STATE_GAME || scr_main.getState() == mk_derby_main.STATE_TUTORIAL || scr_main.getState() == mk_derby_main.STATE_MENU)
                         go_arm.gameObject.SetActive(true);
                 }
-                cubeButton = transform.Find("interface/cube_button");
+                Transform cubeButton = transform.Find("interface/cube_button");
                 if (cubeButton)
                 {
-                    _tower_input = (tower_input) cubeButton.GetComponent("tower_input");
+                    tower_input _tower_input = (tower_input) cubeButton.GetComponent("tower_input");
                     _tower_input.enabled = true;
                 }
                 g_delay = 0;
@@ -800,17 +772,17 @@ public class Tower : MonoBehaviour
             }
             if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WIN))
             {
-                animator2 = (Animator) go_arm_child.GetComponent("Animator");
+                Animator animator = (Animator) go_arm_child.GetComponent("Animator");
                 num_anim_winn_all = 4;
                 if (scr_main.getState() == mk_derby_main.STATE_END_MATCH)
                 {
-                    rand_num = UnityEngine.Random.Range(0f, 20f);
+                    float rand_num = UnityEngine.Random.Range(0f, 20f);
                     num_anim_winn_all = 20;
                     if (rand_num > 10)
                         num_anim_winn_all = 21;
                     num_anim_winn_all = 22;
                 }
-                animator2.SetInteger("set_anim", mk_parameter.ARM_WAIT);
+                animator.SetInteger("set_anim", mk_parameter.ARM_WAIT);
                 g_delay = 0;
                 return;
             }
@@ -864,27 +836,23 @@ public class Tower : MonoBehaviour
                     // Deactivation snaps the hand home and centres the arm at once, with no
                     // animation.
                     go_arm_child.position = target_home.position;
-                    float start_rota1 = start_rot;
-                    Quaternion localRotation1 = go_arm.transform.localRotation;
-                    Vector3 eulerAngles1 = localRotation1.eulerAngles;
-                    float single1;
-                    eulerAngles1.y = single1 = start_rota1;
-                    Vector3 vector31;
-                    localRotation1.eulerAngles = vector31 = eulerAngles1;
-                    Quaternion quaternion1;
-                    go_arm.transform.localRotation = quaternion1 = localRotation1;
+                    Quaternion localRotation = go_arm.transform.localRotation;
+                    Vector3 eulerAngles = localRotation.eulerAngles;
+                    eulerAngles.y = start_rot;
+                    localRotation.eulerAngles = eulerAngles;
+                    go_arm.transform.localRotation = localRotation;
                 }
                 if (anim_door)
                 {
                     anim_door.SetBool("open", false);
                     GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxOpenDoor");
                 }
-                transform1 = transform.Find("interface/cube_button");
-                if (transform1)
+                Transform cubeButton = transform.Find("interface/cube_button");
+                if (cubeButton)
                 {
                     // Disabling tower_input blocks firing until STATE_START enables it again.
-                    _tower_input1 = (tower_input) transform1.GetComponent("tower_input");
-                    _tower_input1.enabled = false;
+                    tower_input _tower_input = (tower_input) cubeButton.GetComponent("tower_input");
+                    _tower_input.enabled = false;
                     return;
                 }
                 return;
@@ -893,7 +861,7 @@ public class Tower : MonoBehaviour
             {
                 if (surprise != null)
                 {
-                    _define_surprise = (define_surprise) (surprise.GetComponent(typeof (define_surprise)));
+                    define_surprise _define_surprise = (define_surprise) surprise.GetComponent(typeof (define_surprise));
                     // Only an active prize with a define_surprise is rewound; it is pinned to the
                     // hand, its colliders are changed, and it is recorded in ar_collected.
                     if (surprise.activeSelf && _define_surprise != null)
@@ -901,9 +869,8 @@ public class Tower : MonoBehaviour
                         if (anim_button)
                             anim_button.SetTrigger("button_up");
                         _define_surprise.startRewind();
-                        ((Collider) (surprise.GetComponentInChildren(typeof (Collider)))).enabled = false;
-                        rigidbody = (Rigidbody) (surprise.GetComponent(typeof (Rigidbody)));
-                        ((BoxCollider) (surprise.GetComponentInChildren(typeof (BoxCollider)))).isTrigger = false;
+                        ((Collider) surprise.GetComponentInChildren(typeof (Collider))).enabled = false;
+                        ((BoxCollider) surprise.GetComponentInChildren(typeof (BoxCollider))).isTrigger = false;
                         surprise.transform.position = loc_surprise.position;
                         ar_collected.push(surprise);
                         if (scr_main.getState() == mk_derby_main.STATE_TUTORIAL)
@@ -937,7 +904,7 @@ public class Tower : MonoBehaviour
                 Animator animator = (Animator) go_arm_child.GetComponent("Animator");
                 animator.SetInteger("set_anim", mk_parameter.ARM_TAKE);
                 // The take animation plays the grab, and the prize is told where it will be held.
-                _define_surprise.setWaitToCollect((loc_surprise).transform.position);
+                _define_surprise.setWaitToCollect(loc_surprise.transform.position);
                 surprise = p_spr;
             }
         }
@@ -951,8 +918,8 @@ public class Tower : MonoBehaviour
             object o = ar_collected[index];
             if (!(o is GameObject))
                 o = RuntimeServices.Coerce(o, typeof(GameObject));
-            GameObject gameObject = (GameObject) o;
-            define_surprise _define_surprise = (define_surprise) gameObject.GetComponent("define_surprise");
+            GameObject collected = (GameObject) o;
+            define_surprise _define_surprise = (define_surprise) collected.GetComponent("define_surprise");
             _define_surprise.setEndGame();
         }
     }
@@ -962,9 +929,8 @@ public class Tower : MonoBehaviour
     /// </summary>
     public virtual float getMoveDistance()
     {
-        float num = 0;
-        num = target_reset.position.x - go_arm_child.position.x;
-        return Mathf.Abs(num);
+        float distance = target_reset.position.x - go_arm_child.position.x;
+        return Mathf.Abs(distance);
     }
 
     public virtual int getSurpriseWin()
@@ -979,17 +945,15 @@ public class Tower : MonoBehaviour
     {
         if (p_tras.childCount > 0)
         {
-            Transform transform;
-            var children = p_tras;
-            var enumerator = UnityRuntimeServices.GetEnumerator(children);
+            var enumerator = UnityRuntimeServices.GetEnumerator(p_tras);
             while (enumerator.MoveNext())
             {
                 object o = enumerator.Current;
                 if (!(o is Transform))
                     o = RuntimeServices.Coerce(o, typeof(Transform));
-                transform =  (Transform)o;
-                debugGameobject(transform, RuntimeServices.op_Addition(RuntimeServices.op_Addition(base_string, "/"), transform.name));
-                UnityRuntimeServices.Update(enumerator, transform);
+                Transform child = (Transform)o;
+                debugGameobject(child, RuntimeServices.op_Addition(RuntimeServices.op_Addition(base_string, "/"), child.name));
+                UnityRuntimeServices.Update(enumerator, child);
             }
         }
         else
