@@ -18,16 +18,13 @@ public class collision_cannon : MonoBehaviour
 
 	public virtual void OnCollisionEnter(Collision collision)
 	{
-		var go = (null as GameObject);
-		go = collision.gameObject;
+		var go = collision.gameObject;
 		// The 0.1 s launch guard keeps a surprise that has only just spawned from being kicked by
 		// the cannon it appears against.
 		if (go.name.StartsWith("surprise") && !(go.GetComponent<define_surprise>().getTimeSinceLaunch() < 0.1f))
 		{
-			var _dir = default(Vector3);
-			_dir = (go.transform.position - transform.position).normalized;
-			Rigidbody _rigidbody = null;
-			_rigidbody = go.GetComponent<Rigidbody>();
+			var _dir = (go.transform.position - transform.position).normalized;
+			Rigidbody _rigidbody = go.GetComponent<Rigidbody>();
 			// Velocity is cleared first so the bounce always has the same strength, whatever speed
 			// the surprise came in with.
 			_rigidbody.velocity = Vector3.zero;

@@ -21,7 +21,7 @@ public class collision_hand : MonoBehaviour
 
 	public virtual void OnTriggerEnter(Collider col)
 	{
-		if ((bool)scr_tower && col.gameObject.name.StartsWith("surprise"))
+		if (scr_tower && col.gameObject.name.StartsWith("surprise"))
 		{
 			// A grab resets n_count to zero.
 			n_count = 0;

@@ -47,7 +47,6 @@ public class cutscene_result : MonoBehaviour
 
 	public virtual void Update()
 	{
-		var isAI = true;
 		// The camera starts 1.2 s after setWinnerTower, and view_surprise is reset to 0 for the
 		// reveal.
 		if (!(wait_action < 0))
@@ -91,14 +90,13 @@ public class cutscene_result : MonoBehaviour
 			if (!(tmp_reset <= 2.5f))
 			{
 				tmp_reset = -1;
-				var _derby = null as mk_derby_main;
 				var _script = GameObject.Find("_script");
-				_derby = (mk_derby_main)_script.GetComponent("mk_derby_main");
+				var _derby = (mk_derby_main)_script.GetComponent("mk_derby_main");
 				_derby.restartGame();
 				var _playerName = winner_tower._name;
 				// The match-end report names "IA" in place of the tower's name when the winner is
 				// computer-controlled.
-				if (winner_tower.ai_player == isAI) _playerName = "IA";
+				if (winner_tower.ai_player) _playerName = "IA";
 				if (_derby.getState() == mk_derby_main.STATE_END_MATCH) GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("GA_endMatch", _playerName);
 				else GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("GA_endRoundWin", winner_tower._name);
 			}
@@ -111,9 +109,8 @@ public class cutscene_result : MonoBehaviour
 		if (end_one_time < 0) return;
 		end_one_time = -1;
 		cam_anim.SetInteger("anim_camera", -1);
-		var _derby = null as mk_derby_main;
 		var _script = GameObject.Find("_script");
-		_derby = (mk_derby_main)_script.GetComponent("mk_derby_main");
+		var _derby = (mk_derby_main)_script.GetComponent("mk_derby_main");
 		_derby.resetSurprises();
 		winner_tower.deactivateTower();
 		_derby.startText();
@@ -146,14 +143,13 @@ public class cutscene_result : MonoBehaviour
 			var _gametemp = winner_tower.ar_collected[view_surprise] as GameObject;
 			_gametemp.SetActive(true);
 			var _obj = winner_tower.ar_loc_surpise[view_surprise];
-			Transform forceCast = _obj is Transform ? (Transform)_obj : (Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(_obj, typeof(Transform));
-			var _parentLoc = forceCast;
+			var _parentLoc = _obj is Transform ? (Transform)_obj : (Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(_obj, typeof(Transform));
 			Transform _starParent = null;
 			// The stars are expected as the first child of each location; a location with no
 			// children leaves _starParent null and plays no stars.
 			if (_parentLoc.childCount > 0) _starParent = _parentLoc.GetChild(0);
 			var _psystem = _starParent ? (ParticleSystem)_starParent.gameObject.GetComponent(typeof(ParticleSystem)) : null;
-			if ((bool)_psystem) _psystem.Play();
+			if (_psystem) _psystem.Play();
 			time_surprise = 0;
 		}
 	}
@@ -173,15 +169,14 @@ public class cutscene_result : MonoBehaviour
 
 	public virtual object selectAnimCamera(string p_name)
 	{
-		var _val = null as object;
-		string _switchTemp3 = p_name;
-		if (_switchTemp3 == "tower_orange")
+		object _val = null;
+		if (p_name == "tower_orange")
 			_val = TOWER_ORANGE;
-		else if (_switchTemp3 == "tower_violet")
+		else if (p_name == "tower_violet")
 			_val = TOWER_VIOLET;
-		else if (_switchTemp3 == "tower_green")
+		else if (p_name == "tower_green")
 			_val = TOWER_GREEN;
-		else if (_switchTemp3 == "tower_blue") _val = TOWER_BLUE;
+		else if (p_name == "tower_blue") _val = TOWER_BLUE;
 		return _val;
 	}
 

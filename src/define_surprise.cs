@@ -27,7 +27,7 @@ public class define_surprise : MonoBehaviour
 
 	public virtual void Start()
 	{
-		if ((bool)sphere) _sphere = GameObject.Instantiate(sphere) as GameObject;
+		if (sphere) _sphere = GameObject.Instantiate(sphere) as GameObject;
 		collected = false;
 		waitToCollect = false;
 		var _rigidbody = (Rigidbody)gameObject.GetComponent(typeof(Rigidbody));
@@ -106,22 +106,18 @@ public class define_surprise : MonoBehaviour
 		{
 			var _r_model = transform.GetChild(_i).GetComponent<Renderer>();
 			var _transf = transform.GetChild(_i).GetComponent<Transform>();
-			if ((bool)_transf && type == "creature")
+			if (_transf && type == "creature")
 			{
 				// Creature children are nudged 0.2 down and 0.1 forward so they sit on the display
 				// spot.
-				var _t_pos_y = (_transf.localPosition.y - 0.2f);
 				var localPosition = _transf.localPosition;
-				localPosition.y = _t_pos_y;
+				localPosition.y -= 0.2f;
+				localPosition.z += 0.1f;
 				_transf.localPosition = localPosition;
-				var _t_pos_z = (_transf.localPosition.z + 0.1f);
-				var localPosition2 = _transf.localPosition;
-				localPosition2.z = _t_pos_z;
-				_transf.localPosition = localPosition2;
 			}
 			// The loop stops at the first child with a Renderer; the Y unfreeze and gravity-off
 			// lines run only for children checked before it.
-			if ((bool)_r_model)
+			if (_r_model)
 			{
 				_bounds = _r_model.bounds.size.y * 0.5f;
 				break;
@@ -135,7 +131,7 @@ public class define_surprise : MonoBehaviour
 
 	public virtual void deactivateSphere()
 	{
-		if ((bool)_sphere)
+		if (_sphere)
 		{
 			// The surprise leaves the global in-game list only when it has a sphere; without one
 			// it stays listed.
@@ -146,7 +142,7 @@ public class define_surprise : MonoBehaviour
 
 	public virtual void clean()
 	{
-		if ((bool)_sphere)
+		if (_sphere)
 		{
 			mk_parameter.RemoveSurprise(gameObject);
 			UnityEngine.Object.Destroy(_sphere);
@@ -165,7 +161,7 @@ public class define_surprise : MonoBehaviour
 	public virtual void EnableShadowRenderersRecursive(Transform root, bool enable)
 	{
 		// Shadows are always turned off; the enable argument is passed down but never read.
-		if ((bool)root.GetComponent<Renderer>()) root.GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+		if (root.GetComponent<Renderer>()) root.GetComponent<Renderer>().shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
 		foreach (Transform child in root)
 		{
 			EnableShadowRenderersRecursive(child, enable);
@@ -193,7 +189,7 @@ public class define_surprise : MonoBehaviour
 		// Lerp by deltaTime*5 closes about 5% per frame at 100 fps, so the surprise slows as it
 		// nears collectPos.
 		if (waitToRewind) gameObject.transform.position = Vector3.Lerp(gameObject.transform.position, collectPos, Time.deltaTime * 5.0f);
-		if ((bool)_sphere && !collected) _sphere.transform.position = transform.position;
+		if (_sphere && !collected) _sphere.transform.position = transform.position;
 		// The launch age stops counting once the surprise is collected.
 		if (!collected) _time_since_launch += Time.deltaTime;
 		else

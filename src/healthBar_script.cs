@@ -25,7 +25,7 @@ public class healthBar_script : MonoBehaviour
 	{
 		// Full at the start of a round, empty when TIME_MATCH is reached; while waiting
 		// getPercTime is 1, so the bar is empty.
-		if ((bool)_image) _image.fillAmount = 1 - _main.getPercTime();
+		if (_image) _image.fillAmount = 1 - _main.getPercTime();
 	}
 
 	public void Main()

@@ -192,9 +192,8 @@ public class mk_derby_main : MonoBehaviour
 		state_game = Boo.Lang.Runtime.RuntimeServices.UnboxInt32(p_state);
 		if (state_game == STATE_GAME) Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		else Screen.sleepTimeout = SleepTimeout.SystemSetting;
-		var _switchTemp2 = state_game;
-		if (_switchTemp2 == STATE_TUTORIAL) resetAllButton();
-		else if (_switchTemp2 == STATE_MENU)
+		if (state_game == STATE_TUTORIAL) resetAllButton();
+		else if (state_game == STATE_MENU)
 		{
 			exitPause();
 			ga_n_ia_activate = 0;
@@ -202,7 +201,7 @@ public class mk_derby_main : MonoBehaviour
 			startDemoGame();
 			selectable = false;
 		}
-		else if (_switchTemp2 == STATE_GAME)
+		else if (state_game == STATE_GAME)
 		{
 			pause_mode = false;
 			ga_n_ia_activate = 0;
@@ -216,17 +215,17 @@ public class mk_derby_main : MonoBehaviour
 				_obj.setState(mk_parameter.STATE_START);
 			}
 		}
-		else if (_switchTemp2 == STATE_END_ROUND)
+		else if (state_game == STATE_END_ROUND)
 		{
 			num_round++;
 			var _temp = num_round;
 			// Later rounds start with the clock already advanced: round 1 at 20% of TIME_MATCH,
 			// capped at 80% from round 4, which speeds up spawns.
 			if (_temp > 4) _temp = 4;
-			timer_game = (float)((scr_params.TIME_MATCH * 0.2f) * _temp);
+			timer_game = scr_params.TIME_MATCH * 0.2f * _temp;
 			endMatch();
 		}
-		else if (_switchTemp2 == STATE_END_MATCH)
+		else if (state_game == STATE_END_MATCH)
 		{
 			// The round count is kept for reporting before being cleared.
 			ga_num_round = num_round;
@@ -252,17 +251,15 @@ public class mk_derby_main : MonoBehaviour
 		else
 		{
 			var _tower_obj = (Tower)ar_player[_winner].GetComponent("Tower");
-			var _script = GameObject.Find("global/Main Camera");
-			cutscene_result _cutscene = (cutscene_result)_script.GetComponent("cutscene_result");
+			var _camera = GameObject.Find("global/Main Camera");
+			cutscene_result _cutscene = (cutscene_result)_camera.GetComponent("cutscene_result");
 			_cutscene.setWinnerTower(_tower_obj);
-			var _endGame = false;
 			var _time_round = (int)ga_time_round;
 			GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("GA_endRound", _time_round);
 			anim_canvas.SetTrigger("end_game");
 			var _value = _tower_obj.setWin();
 			if (_value >= mk_parameter.NUM_MAX_WIN)
 			{
-				_endGame = true;
 				setState(STATE_END_MATCH);
 			}
 			else setState(STATE_END_ROUND);
