@@ -69,7 +69,7 @@ public static class FormUpload
 			// the body before returning.
 			using (HttpWebResponse response = (HttpWebResponse)request_tmp.EndGetResponse(asyncResult))
 			{
-				_callback(response as HttpWebResponse);
+				_callback(response);
 			}
 		} catch(Exception e)
 		{

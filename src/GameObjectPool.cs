@@ -67,21 +67,19 @@ using UnityScript.Lang;
     {
         for ( int i = 0; i < poolSize; i++ )
         {
-            GameObject bee;
-            bee = pool[i];
+            GameObject item = pool[i];
             // Items without a define_surprise component are destroyed without any cleanup call.
-            define_surprise s = bee.GetComponent("define_surprise") as define_surprise;
+            define_surprise s = item.GetComponent("define_surprise") as define_surprise;
             if (s) s.clean();
-            Object.Destroy(bee);
+            Object.Destroy(item);
         }
     }
     public virtual void Deactivate()//! method to deactivate all game objects in the game.
     {
          for ( int i = 0; i < poolSize; i++ )
          {
-             GameObject bee;
-             bee = pool[i];
-             define_surprise s = bee.GetComponent("define_surprise") as define_surprise;
+             GameObject item = pool[i];
+             define_surprise s = item.GetComponent("define_surprise") as define_surprise;
              if (s) s.DeactivateNoCollected();
          }
     }

@@ -305,10 +305,9 @@ public class MKServices2015 : MonoBehaviour {
 	}
 	public string getNameFromPeldaNorApp()
 	{
-		string user_id = null;
 		// Maps the avatar id reported by the Android app back to the display name used as the
 		// dictionary key; returns null if none matches.
-		user_id = js_currentActivity.Call<string> ("_ANDROIDGetCurrentAvaterID");
+		string user_id = js_currentActivity.Call<string> ("_ANDROIDGetCurrentAvaterID");
 		if (user_id == null)
 				return user_id;
 		foreach(KeyValuePair<string,UserInfo> element in _users_dictionary)
@@ -325,8 +324,8 @@ public class MKServices2015 : MonoBehaviour {
 		string url = URL_USER_UPLOAD;
 		Dictionary<string, object> postParameters = new Dictionary<string,object>();
 		postParameters.Add("file", new FormUpload.FileParameter(data, Guid.NewGuid().ToString() + ".jpg", "image/jpg"));
-		FormUpload._callback = (FormUpload.WorkCompletedCallBack)UploadCallback;
-		FormUpload._callback_exception = (FormUpload.WorkExceptionCallBack)ExceptionCallback;
+		FormUpload._callback = UploadCallback;
+		FormUpload._callback_exception = ExceptionCallback;
 		FormUpload.MultipartFormDataPost (url, "Mozilla/5.0 (Windows NT 6.2; Win64; x64; rv:21.0.0) Gecko/20121011 Firefox/21.0.0", postParameters,_last_valid_token);
 	}
 	public void ExceptionCallback(WebException e)

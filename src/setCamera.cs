@@ -37,10 +37,8 @@ public class setCamera : MonoBehaviour {
 		GameObject _script = GameObject.Find("_script");
 		scr_main = _script.GetComponent("mk_derby_main") as mk_derby_main;
 		
-		GameObject _script_1 = GameObject.Find("_script");
-		scr_params = _script_1.GetComponent("mk_parameter") as mk_parameter;
+		scr_params = _script.GetComponent("mk_parameter") as mk_parameter;
 		
-		GameObject _camera_locator_move = GameObject.Find("global/camera_locator_move");
 		GameObject go = GameObject.Find("global/cube_reference");
 		// The reference cube's x is the arena edge the left screen border should line up with.
 		pos_x_ref = go.transform.position.x;
@@ -65,11 +63,9 @@ public class setCamera : MonoBehaviour {
 		if(((Application.platform == RuntimePlatform.IPhonePlayer) || (Application.platform == RuntimePlatform.Android))){
 			int touch_index = 0;
 			Touch []touches = Input.touches;
-			var  arr2 = touches;
-			int arr2_length = arr2.Length;
-// Several fingers can press and release in the same frame, each one handled separately.
-for (; touch_index < arr2_length; touch_index++){
-				Touch tmp_touch = arr2[touch_index];
+			// Several fingers can press and release in the same frame, each one handled separately.
+			for (; touch_index < touches.Length; touch_index++){
+				Touch tmp_touch = touches[touch_index];
 				if((tmp_touch.phase == TouchPhase.Began)){
 					Debug.Log("touch position Began  ::"+ tmp_touch.position);
 					checkAction(true, tmp_touch.position);
@@ -119,7 +115,7 @@ for (; touch_index < arr2_length; touch_index++){
 			return;
 		}
 		
-		int actuStage = int.Parse(p_tower.getState() + "");
+		int actuStage = (int)p_tower.getState();
 		// In the tutorial only BLUE responds: a press starts its arm only while the tutorial waits
 		// for an action, and a release pulls back an arm already going out.
 		if(scr_main.getState() == mk_derby_main.STATE_TUTORIAL){
@@ -227,11 +223,9 @@ for (; touch_index < arr2_length; touch_index++){
 				return;
 			}
 			
-			float shift = 0;
-			
 			// shift is how far the arena edge lies from where the screen edge meets the arena;
 			// green and violet move left by it, blue and orange right.
-			shift = pos_x_ref - mRayHit.point.x;
+			float shift = pos_x_ref - mRayHit.point.x;
 			
 			go.transform.position = new Vector3(go.transform.position.x - shift, go.transform.position.y, go.transform.position.z);
 			this.setTowerToPlay(0, go);
@@ -262,12 +256,11 @@ for (; touch_index < arr2_length; touch_index++){
 	public virtual void setTowerToPlay ( int p_n, GameObject p_tower ) {
 		Rect area = (Rect)getRectToTouch(p_tower);
 		arr_TouchThing[p_n]._rect = area;
-		arr_TouchThing[p_n]._tower = p_tower.GetComponent("Tower") as Tower;;
+		arr_TouchThing[p_n]._tower = p_tower.GetComponent("Tower") as Tower;
 	}
 	
 	public virtual object  getRectToTouch ( GameObject p_parent ) {
-		object rect_global = setRectInput_tmp(p_parent.name);
-		return rect_global;
+		return setRectInput_tmp(p_parent.name);
 	}
 	
 	public virtual object  setRectInput_tmp ( string p_name ) {

@@ -14,8 +14,7 @@ public class tower_input : MonoBehaviour {
 		GameObject __script = GameObject.Find("_script");
 		_scr_param = __script.GetComponent("mk_parameter") as mk_parameter;
 		
-		GameObject __script2 = GameObject.Find("_script");
-		_main = __script2.GetComponent("mk_derby_main") as mk_derby_main;
+		_main = __script.GetComponent("mk_derby_main") as mk_derby_main;
 	}
 	
 	public virtual void Update () {
