@@ -492,27 +492,25 @@ public class Tower : MonoBehaviour
 
     public virtual void Update()
     {
-        object obj = state_arm;
-
-        if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WAIT_TO_SELECT))
+        if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_WAIT_TO_SELECT))
         {
             updateRewind();
         }
         else
         {
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_SELECTED))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_SELECTED))
             {
                 updateStart();
             }
             else
             {
-                if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_START))
+                if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_START))
                 {
                     updateStart();
                 }
                 else
                 {
-                    if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_ROTATE))
+                    if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_ROTATE))
                     {
                         if (ai_player)
                             UpdateIA();
@@ -523,37 +521,37 @@ public class Tower : MonoBehaviour
                     }
                     else
                     {
-                        if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_GO))
+                        if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_GO))
                         {
                             updateMove();
                         }
                         else
                         {
-                            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_RETURN))
+                            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_RETURN))
                             {
                                 updateReturn();
                             }
                             else
                             {
-                                if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_REWIND))
+                                if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_REWIND))
                                 {
                                     updateRewind();
                                 }
                                 else
                                 {
-                                    if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_COLLECT))
+                                    if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_COLLECT))
                                     {
                                         updateCollect();
                                     }
                                     else
                                     {
-                                        if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WIN))
+                                        if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_WIN))
                                         {
                                             updateWin();
                                         }
                                         else
                                         {
-                                            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_END_TUTORIAL))
+                                            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_END_TUTORIAL))
                                                 updateEndTutorial();
                                         }
                                     }
@@ -696,8 +694,7 @@ public class Tower : MonoBehaviour
         if (RuntimeServices.EqualityOperator(state_arm, p_new_state))
             return;
         state_arm = p_new_state;
-        object obj = state_arm;
-        if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_SELECTED))
+        if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_SELECTED))
         {
             ai_player = false;
             b_countdown_ai = false;
@@ -715,7 +712,7 @@ public class Tower : MonoBehaviour
         }
         else
         {
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WAIT_TO_SELECT))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_WAIT_TO_SELECT))
             {
                 // Waiting for selection puts the tower under computer control, centres the arm,
                 // greys the tower out and closes the door.
@@ -750,7 +747,7 @@ public class Tower : MonoBehaviour
                 arm_animator.SetInteger("set_anim", 100);
                 return;
             }
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_START))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_START))
             {
                 // first_select is re-armed so a later wait-to-select does not send the "not ready"
                 // trigger.
@@ -770,7 +767,7 @@ public class Tower : MonoBehaviour
                 surprise = null;
                 return;
             }
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_WIN))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_WIN))
             {
                 Animator animator = (Animator) go_arm_child.GetComponent("Animator");
                 num_anim_winn_all = 4;
@@ -786,7 +783,7 @@ public class Tower : MonoBehaviour
                 g_delay = 0;
                 return;
             }
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_ROTATE))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_ROTATE))
             {
                 // While the arm swings its box collider is off; it is switched on only during a
                 // shot.
@@ -798,7 +795,7 @@ public class Tower : MonoBehaviour
                 }
                 return;
             }
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_GO))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_GO))
             {
                 if (go_arm_collider)
                 {
@@ -812,13 +809,13 @@ public class Tower : MonoBehaviour
                 }
                 return;
             }
-            if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_RETURN))
+            if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_RETURN))
             {
                 if (anim_button)
                     anim_button.SetTrigger("button_up");
                 return;
             }
-            else if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_COLLECT))
+            else if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_COLLECT))
             {
                 // Frees one slot in the shared spawn count without letting it go below zero.
                 if (Portal.s_spawned > 0)
@@ -829,7 +826,7 @@ public class Tower : MonoBehaviour
                 GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxTakeSurprise");
                 return;
             }
-            else if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_DEACTIVATE))
+            else if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_DEACTIVATE))
             {
                 if (go_arm_child)
                 {
@@ -857,7 +854,7 @@ public class Tower : MonoBehaviour
                 }
                 return;
             }
-            else if (RuntimeServices.EqualityOperator(obj, mk_parameter.STATE_REWIND))
+            else if (RuntimeServices.EqualityOperator(state_arm, mk_parameter.STATE_REWIND))
             {
                 if (surprise != null)
                 {
