@@ -36,8 +36,8 @@ using UnityScript.Lang;
             // Each instance gets its own child copy of p_particle placed at the item's position
             // and rotation.
             pool[i] = Object.Instantiate((Object)what[i]) as GameObject;
-            GameObject p_2 = Object.Instantiate(p_particle, pool[i].transform.position, pool[i].transform.rotation) as GameObject;
-            p_2.transform.parent = pool[i].transform;
+            GameObject particle = Object.Instantiate(p_particle, pool[i].transform.position, pool[i].transform.rotation) as GameObject;
+            particle.transform.parent = pool[i].transform;
             pool[i].SetActive(active);
         }
     }

@@ -8,14 +8,13 @@ public class setMaterialColor : MonoBehaviour {
 	public Color _color;
 	Material g_material;
 	public virtual void Start () {
-		Material mat;
 		if (! (_clone)){
 			g_material = GetComponent<Renderer>().material;
 		}else {
 		if ((! (g_material))){
 				g_material = new Material(_shader);
 			}
-			mat = GetComponent<Renderer>().material;
+			Material mat = GetComponent<Renderer>().material;
 			g_material.SetTexture("_MainTex",mat.mainTexture);
 			g_material.color = _color;
 			GetComponent<Renderer>().material = g_material;
