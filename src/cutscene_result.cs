@@ -130,9 +130,9 @@ public class cutscene_result : MonoBehaviour
 			GameObject.Find("Canvas").GetComponent("UI_Canvas").SendMessage("playSfxLight");
 			for (var _i = 0; _i < winner_tower.ar_collected.length; _i++)
 			{
-				GameObject _gametemp = winner_tower.ar_collected[_i] as GameObject;
-				var _surpriseTemp = (define_surprise)_gametemp.transform.GetComponent("define_surprise");
-				_surpriseTemp.playAnimWin();
+				GameObject _collected = winner_tower.ar_collected[_i] as GameObject;
+				var _surprise = (define_surprise)_collected.transform.GetComponent("define_surprise");
+				_surprise.playAnimWin();
 			}
 		}
 		else
@@ -140,8 +140,8 @@ public class cutscene_result : MonoBehaviour
 			// The sound id grows with each reveal: the first surprise plays OBJECT_CHACED_1, the
 			// second OBJECT_CHACED_2, and so on.
 			GameObject.Find("Audio").GetComponent("AudioController").SendMessage("PlaySound_id", (int)SoundsNames.OBJECT_CHACED+view_surprise+1);
-			var _gametemp = winner_tower.ar_collected[view_surprise] as GameObject;
-			_gametemp.SetActive(true);
+			var _collected = winner_tower.ar_collected[view_surprise] as GameObject;
+			_collected.SetActive(true);
 			var _obj = winner_tower.ar_loc_surpise[view_surprise];
 			var _parentLoc = _obj is Transform ? (Transform)_obj : (Transform)Boo.Lang.Runtime.RuntimeServices.Coerce(_obj, typeof(Transform));
 			Transform _starParent = null;

@@ -218,11 +218,11 @@ public class mk_derby_main : MonoBehaviour
 		else if (state_game == STATE_END_ROUND)
 		{
 			num_round++;
-			var _temp = num_round;
+			var _rounds = num_round;
 			// Later rounds start with the clock already advanced: round 1 at 20% of TIME_MATCH,
 			// capped at 80% from round 4, which speeds up spawns.
-			if (_temp > 4) _temp = 4;
-			timer_game = scr_params.TIME_MATCH * 0.2f * _temp;
+			if (_rounds > 4) _rounds = 4;
+			timer_game = scr_params.TIME_MATCH * 0.2f * _rounds;
 			endMatch();
 		}
 		else if (state_game == STATE_END_MATCH)
